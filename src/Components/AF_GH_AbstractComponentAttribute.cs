@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using AntFarmGH.Components.Datatypes;
+using Grasshopper.Kernel;
+
+namespace AntFarmGH.Components
+{
+    [Serializable]
+    public abstract class AF_GH_AbstractComponentAttribute : AF_GH_AbstractComponent
+    {
+        internal List<AF_CD_Attribute> CurrentUsedAttributes;
+        /// <summary>
+        /// Initializes a new instance of the Component class.
+        /// </summary>
+        public AF_GH_AbstractComponentAttribute(string arg1, string arg2, string arg3, string arg4, string arg5) : base(arg1, arg2, arg3, arg4, arg5)
+        {
+            CurrentUsedAttributes = new List<AF_CD_Attribute>();
+            // Subscribing here ties clean-up to every expiry of this component's solution for its
+            // whole life.
+            SolutionExpired += OnSolutionExpired;
+        }
+        private void OnSolutionExpired(IGH_DocumentObject sender, GH_SolutionExpiredEventArgs e)
+        {
+            // Unlike the category and dataset bases, this handler does not catch AF_CD_Exception,
+            // so any such exception from clean-up passes to the caller of the event.
+            CleanAttributes();
+        }
+        public virtual bool ShouldWrite => false;
+        internal void CleanAttributes()
+        {
+            try
+            {
+            }
+            catch (AF_CD_Exception)
+            {
+                throw;
+            }
+        }
+    }
+}

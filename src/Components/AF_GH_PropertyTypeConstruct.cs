@@ -1,0 +1,582 @@
+using AntFarm.API;
+using AntFarm.API.Events;
+using AntFarm.Kernel.Types.Common;
+using AntFarmGH.Components.Attributes;
+using AntFarmGH.Components.Datatypes;
+using AntFarmGH.Properties;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Rhino.DocObjects;
+using Rhino.Runtime;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+
+namespace AntFarmGH.Components
+{
+    /// <summary>
+    /// Component to construct or edit a Property Type
+    /// </summary>
+    public class AF_GH_PropertyTypeConstruct : AF_GH_AbstractComponentPropertyType
+    {
+        #region Members
+
+        internal AF_CD_PropertyBaseType PropertyBaseType = new AF_CD_PropertyBaseType(AntFarm.API.Types.APIPropertyBaseType.String);
+        internal bool IsMenuSelect = true;
+        internal bool IsSingular = true;
+
+        #endregion Members
+
+        #region Constructor
+
+        /// <summary>
+        /// Creates the component
+        /// </summary>
+        public AF_GH_PropertyTypeConstruct() : base(
+            "AntFarm - New Property Type",
+            "AFPTNew",
+            "Create a new Property Type in AntFarm",
+            GrasshopperCategories.AntFarm.ToString(),
+            " " + GrasshopperSubCategories.Attribute.ToString())
+        {
+            ShouldBake = true;
+
+            Params.ParameterChanged += OnParameterChanged;
+
+            // Listen to API data change event
+            AntFarmAPI.DataEventHandler -= OnAPIDataEvent;
+            AntFarmAPI.DataEventHandler += OnAPIDataEvent;
+        }
+
+        /// <summary>
+        /// Event Handler for API Data Events
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnAPIDataEvent(object sender, APIEventArgs e)
+        {
+            if (e.EventType == APIEventType.AF_RecipientActive
+                || e.EventType == APIEventType.AF_RecipientInactive
+                || e.EventType == APIEventType.AF_RecipientClose)
+            {
+                ExpireSolution(true);
+            }
+        }
+
+        /// <summary>
+        /// Method to ensure Selection when no Input is made
+        /// </summary>
+        public void OnParameterChanged(object sender, GH_ParamServerEventArgs e)
+        {
+            if (e.ParameterSide == GH_ParameterSide.Input)
+            {
+                if (e.ParameterIndex == 1)
+                {
+                    if (e.Parameter.SourceCount == 0)
+                    {
+                        IsMenuSelect = true;
+                    }
+                    else
+                    {
+                        IsMenuSelect = false;
+                    }
+                }
+                OnDisplayExpired(true);
+            }
+        }
+
+        #endregion Constructor
+
+        #region Properties
+
+        /// <summary>
+        /// Gets the unique ID for this component. Do not change this ID after release.
+        /// </summary>
+        public override Guid ComponentGuid
+        {
+            get
+            {
+                return ReturnCompId();
+            }
+        }
+
+        internal static Guid ReturnCompId()
+        {
+            return new Guid("E32021A5-288E-48AB-B548-4F3ECCB1FF03");
+        }
+
+        #endregion Properties
+
+        #region Scripting Methods
+
+        /// <summary>
+        /// This Method Creates and Sets a Custom Attribute
+        /// </summary>
+        public override void CreateAttributes()
+        {
+            m_attributes = new AF_CA_PropertyType(this);
+        }
+
+        /// <summary>
+        /// Register Inputs
+        /// </summary>
+        /// <param name="pManager"> Input Parameter Manager</param>
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddGenericParameter("Property Type", "PT", "AntFarm Property Type or DataSetName", GH_ParamAccess.tree);
+            pManager.AddGenericParameter("Base Type", "BT", "AntFarm Property Base Type", GH_ParamAccess.tree);
+            pManager[1].Optional = true;
+        }
+
+        /// <summary>
+        /// Register Outputs
+        /// </summary>
+        /// <param name="pManager"> Output Parameter Manager</param>
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddParameter(new AF_CD_PropertyTypeParameter(), "Property Type", "PT", "AntFarm Property Type", GH_ParamAccess.tree);
+        }
+
+        /// <summary>
+        /// Method to solve the Instance in a managable way
+        /// </summary>
+        /// <param name="DA">Data Access Object</param>
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            try
+            {
+                if (IsMenuSelect)
+                {
+                    if (DA.GetDataTree(0, out GH_Structure<IGH_Goo> structure1))
+                    {
+                        // Check Structure Validity
+                        GH_Utils.CheckUniqueNameByBranch(structure1, "Property Type");
+
+                        for (int i = 0; i < structure1.PathCount; i++)
+                        {
+                            GH_Path path = structure1.get_Path(i);
+                            List<IGH_Goo> goos = structure1.get_DataList(path);
+                            List<AF_CD_PropertyType> list = new List<AF_CD_PropertyType>();
+
+                            foreach (IGH_Goo goo in goos)
+                            {
+                                AF_CD_PropertyType propertyType;
+                                if (goo is GH_String gH_String)
+                                {
+                                    if (AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), true).Contains(gH_String.Value))
+                                    {
+                                        propertyType = AF_GH_Context.PropertyTypeCopy(gH_String.Value, this);
+                                    }
+                                    else
+                                    {
+                                        propertyType = AF_GH_Context.PropertyTypeCreate(gH_String.Value, PropertyBaseType, this);
+                                    }
+                                }
+                                else if (goo is AF_CD_PropertyType type)
+                                {
+                                    propertyType = AF_GH_Context.PropertyTypeCopy(type.APIPropertyType.Name, this);
+                                }
+                                else
+                                {
+                                    throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input for 'Property Type' is of wrong type.");
+                                }
+
+                                // Update Property
+                                propertyType.Update(PropertyBaseType);
+
+                                list.Add(propertyType);
+                            }
+
+                            CurrentUsedPropertyTypes.AppendRange(list, path);
+                        }
+                    }
+                }
+                else
+                {
+                    if (!DA.GetDataTree(0, out GH_Structure<IGH_Goo> structure1))
+                    {
+                        return;
+                    }
+                    DA.GetDataTree(1, out GH_Structure<IGH_Goo> structure2);
+
+                    // Check Structure Validity
+                    GH_Utils.CheckUniqueNameByBranch(structure1, "Property Type");
+
+                    for (int i = 0; i < structure1.PathCount; i++)
+                    {
+                        GH_Path path = structure1.get_Path(i);
+                        List<IGH_Goo> goos1 = structure1.get_DataList(path);
+                        List<AF_CD_PropertyType> list = new List<AF_CD_PropertyType>();
+                        List<IGH_Goo> goos2 = new List<IGH_Goo>();
+
+                        if (!structure2.PathExists(path))
+                        {
+                            if (structure2.DataCount == 1)
+                            {
+                                for (int k = 0; k < goos1.Count; k++)
+                                {
+                                    goos2.Add(structure2.get_FirstItem(true));
+                                }
+                            }
+                            else
+                            {
+                                throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input not matching.");
+                            }
+                        }
+                        else
+                        {
+                            goos2 = structure2.get_DataList(path);
+                            if (goos2.Count != goos1.Count)
+                            {
+                                if (goos2.Count == 1)
+                                {
+                                    goos2 = new List<IGH_Goo>();
+                                    for (int k = 0; k < goos1.Count; k++)
+                                    {
+                                        goos2.Add(structure2.get_FirstItem(true));
+                                    }
+                                }
+                            }
+                        }
+
+                        for (int j = 0; j < goos1.Count; j++)
+                        {
+                            AF_CD_PropertyType propertyType;
+                            AF_CD_PropertyBaseType baseType;
+                            switch (goos1[j])
+                            {
+                                case GH_String gH_String1:
+
+                                    if (AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), true).Contains(gH_String1.Value))
+                                    {
+                                        switch (goos2[j])
+                                        {
+                                            case GH_String gH_String2:
+
+                                                if (Enum.TryParse(gH_String2.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
+                                                {
+                                                    baseType = new AF_CD_PropertyBaseType(propertyBaseType);
+                                                    propertyType = AF_GH_Context.PropertyTypeCopy(gH_String1.Value, this);
+                                                }
+                                                else
+                                                {
+                                                    throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input for Base Type could not be parsed.");
+                                                }
+
+                                                break;
+
+                                            case AF_CD_PropertyBaseType aF_CD_PropertyBaseType:
+
+                                                baseType = aF_CD_PropertyBaseType;
+                                                propertyType = AF_GH_Context.PropertyTypeCopy(gH_String1.Value, this);
+
+                                                break;
+
+                                            default:
+
+                                                throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input for Base Type of wrong type.");
+                                        }
+                                    }
+                                    else
+                                    {
+                                        switch (goos2[j])
+                                        {
+                                            case GH_String gH_String2:
+
+                                                if (Enum.TryParse(gH_String2.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
+                                                {
+                                                    baseType = new AF_CD_PropertyBaseType(propertyBaseType);
+                                                    propertyType = AF_GH_Context.PropertyTypeCreate(gH_String1.Value, new AF_CD_PropertyBaseType(propertyBaseType), this);
+                                                }
+                                                else
+                                                {
+                                                    throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input for Base Type could not be parsed.");
+                                                }
+
+                                                break;
+
+                                            case AF_CD_PropertyBaseType aF_CD_PropertyBaseType:
+
+                                                baseType = aF_CD_PropertyBaseType;
+                                                propertyType = AF_GH_Context.PropertyTypeCreate(gH_String1.Value, baseType, this);
+
+                                                break;
+
+                                            default:
+
+                                                throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input for Base Type of wrong type.");
+                                        }
+                                    }
+
+                                    break;
+
+                                case AF_CD_PropertyType aF_CD_PropertyType1:
+
+                                    switch (goos2[j])
+                                    {
+                                        case GH_String gH_String2:
+
+                                            if (Enum.TryParse(gH_String2.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
+                                            {
+                                                baseType = new AF_CD_PropertyBaseType(propertyBaseType);
+                                                propertyType = AF_GH_Context.PropertyTypeCopy(aF_CD_PropertyType1.APIPropertyType.Name, this);
+                                            }
+                                            else
+                                            {
+                                                throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input for Base Type could not be parsed.");
+                                            }
+
+                                            break;
+
+                                        case AF_CD_PropertyBaseType aF_CD_PropertyBaseType:
+
+                                            baseType = aF_CD_PropertyBaseType;
+                                            propertyType = AF_GH_Context.PropertyTypeCopy(aF_CD_PropertyType1.APIPropertyType.Name, this);
+
+                                            break;
+
+                                        default:
+
+                                            throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input for Base Type of wrong type.");
+                                    }
+
+                                    break;
+
+                                default:
+
+                                    throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input of wrong type.");
+                            }
+
+                            // Update Property
+                            propertyType.Update(baseType);
+
+                            list.Add(propertyType);
+                        }
+
+                        CurrentUsedPropertyTypes.AppendRange(list, path);
+                    }
+                }
+
+                // Set Stucture
+                DA.SetDataTree(0, CurrentUsedPropertyTypes);
+            }
+            catch (AF_CD_Exception excep)
+            {
+                DisplayRunTimeMessage(excep);
+            }
+#pragma warning disable CA1031 // Do not catch general exception types
+            catch (Exception excep)
+            {
+                DisplayRunTimeMessage(excep);
+            }
+#pragma warning restore CA1031 // Do not catch general exception types
+        }
+
+        /// <summary>
+        /// Method to append right-click menu
+        /// </summary>
+        public override bool AppendMenuItems(ToolStripDropDown menu)
+        {
+            if (base.AppendMenuItems(menu))
+            {
+                Menu_AppendSeparator(menu);
+                foreach (AntFarm.Kernel.Types.Categories.AFPropertyBaseType propertyBaseType in Enum.GetValues(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType)))
+                {
+                    ToolStripMenuItem menuItem;
+                    if (Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType) == Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), PropertyBaseType.BaseType))
+                    {
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true, true);
+                    }
+                    else
+                    {
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true);
+                    }
+                }
+            }
+            return true;
+        }
+
+        public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
+        {
+            try
+            {
+                foreach (AntFarm.Kernel.Types.Categories.AFPropertyBaseType propertyBaseType in Enum.GetValues(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType)))
+                {
+                    ToolStripMenuItem menuItem;
+                    if (Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType) == Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), PropertyBaseType))
+                    {
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true, true);
+                    }
+                    else
+                    {
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true);
+                    }
+                }
+            }
+            catch (Exception excep)
+            {
+                DisplayRunTimeMessage(excep);
+            }
+        }
+
+        /// <summary>
+        /// EventHandler for ContextMenu
+        /// </summary>
+        /// <param name="sender"> Sender Object </param>
+        /// <param name="e"> Event args </param>
+        private void MenuItemClick(object sender, EventArgs e)
+        {
+            try
+            {
+                if (sender is ToolStripMenuItem menuItem)
+                {
+                    // Uncheck all Menu Items and Check the selected one
+                    if (GH_Utils.SetAllMenuItemsCheck(GH_Utils.GetAllMenuItems(menuItem.Owner), false))
+                    {
+                        menuItem.Checked = true;
+                        if (Enum.IsDefined(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), menuItem.Text))
+                        {
+                            if (Enum.TryParse(menuItem.Text, true, out AntFarm.API.Types.APIPropertyBaseType newBaseType))
+                            {
+                                PropertyBaseType = new AF_CD_PropertyBaseType(newBaseType);
+                            }
+                            else
+                            {
+                                PropertyBaseType = new AF_CD_PropertyBaseType(AntFarm.API.Types.APIPropertyBaseType.String);
+                            }
+                        }
+
+                        IsMenuSelect = true;
+
+                        Params.ParameterChanged -= OnParameterChanged;
+
+                        GH_ComponentParamServer server = Params;
+                        List<IGH_Param> sourcesParam = server.Input[1].Sources.ToList();
+
+                        foreach (IGH_Param param in sourcesParam)
+                        {
+                            server.Input[1].RemoveSource(param);
+                        }
+
+                        Params.ParameterChanged += OnParameterChanged;
+
+                        // Update the Solution
+                        ExpireSolution(true);
+
+                        // Update UI from Component
+                        for (int i = 0; i < CurrentUsedPropertyTypes.PathCount; i++)
+                        {
+                            GH_Path path = CurrentUsedPropertyTypes.get_Path(i);
+                            foreach (AF_CD_PropertyType propertyType in CurrentUsedPropertyTypes.get_DataList(path))
+                            {
+                                propertyType.SelectionUpdateUI();
+                            }
+                        }
+                    }
+                }
+            }
+            catch (AntFarm.API.APIException excep)
+            {
+                DisplayRunTimeMessage(excep);
+            }
+            catch (AF_CD_Exception excep)
+            {
+                DisplayRunTimeMessage(excep);
+            }
+#pragma warning disable CA1031 // Do not catch general exception types
+            catch (Exception excep)
+            {
+                DisplayRunTimeMessage(excep);
+            }
+#pragma warning restore CA1031 // Do not catch general exception types
+        }
+
+        /// <summary>
+        /// Gets the Icon for the Component
+        /// </summary>
+        protected override System.Drawing.Bitmap Icon
+        {
+            get
+            {
+                return Resources.PropertyTypeConstruct;
+            }
+        }
+
+        /// <summary>
+        /// Gets the Exposure of the Component
+        /// </summary>
+        public override GH_Exposure Exposure => GH_Exposure.quinary;
+
+        #endregion Scripting Methods
+
+        #region Context Save and Load
+
+        /// <summary>
+        /// Method to write component context file
+        /// </summary>
+        /// <param name="writer">Writer object.</param>
+        /// <returns>True on success; otherwise false.</returns>
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
+        {
+            BinaryFormatter formatter = new();
+            System.IO.MemoryStream ms = new();
+
+            formatter.Serialize(ms, PropertyBaseType);
+            byte[] serialisedData = ms.ToArray();
+            writer.SetByteArray("PropertyBaseType", serialisedData);
+
+            return base.Write(writer);
+        }
+
+        /// <summary>
+        /// Method to read component context file
+        /// </summary>
+        /// <param name="reader">Reader object.</param>
+        /// <returns>True on success; otherwise false.</returns>
+        public override bool Read(GH_IO.Serialization.GH_IReader reader)
+        {
+            if (reader.ItemExists("PropertyBaseType"))
+            {
+                System.IO.MemoryStream ms = new();
+                BinaryFormatter formatter = new();
+                byte[] data = reader.GetByteArray("PropertyBaseType");
+                ms.Write(data, 0, data.Length);
+                ms.Seek(0, System.IO.SeekOrigin.Begin);
+
+                PropertyBaseType = (AF_CD_PropertyBaseType)formatter.Deserialize(ms);
+            }
+
+            return base.Read(reader);
+        }
+
+        #endregion Context Save and Load
+
+        #region Rhino Bake
+
+        /// <summary>
+        /// Method to bake component into Rhino
+        /// </summary>
+        /// <param name="doc">Rhino Document.</param>
+        /// <param name="att">Object Attributes.</param>
+        /// <param name="obj_ids">List of Id's to return if baked successful.</param>
+        public override void BakeGeometry(Rhino.RhinoDoc doc, ObjectAttributes att, List<Guid> obj_ids)
+        {
+            try
+            {
+                if (CanBake)
+                {
+                    AF_GH_Context.PropertyTypeCommit(this);
+                }
+            }
+            catch (AF_CD_Exception excep)
+            {
+                DisplayRunTimeMessage(excep);
+            }
+        }
+
+        #endregion Rhino Bake
+    }
+}
