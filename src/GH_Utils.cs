@@ -1,6 +1,5 @@
 using AntFarmGH.Components.Datatypes;
 using AntFarm.API.Types;
-using AntFarm.Kernel.Types.Colour;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
@@ -166,7 +165,7 @@ namespace AntFarmGH
       {
         switch(type)
         {
-          case APIPropertyBaseType.ColourType:
+          case APIPropertyBaseType.Colour:
             {
               if (value is AntFarm.API.APIColour c)
               {
@@ -268,7 +267,7 @@ namespace AntFarmGH
       {
         switch (type)
         {
-          case APIPropertyBaseType.BoolType:
+          case APIPropertyBaseType.Bool:
             {
               if (goo is GH_Boolean b)
                 return b.Value;
@@ -282,7 +281,7 @@ namespace AntFarmGH
                 AF_CD_ExceptionCode.Failed,
                 "Property values casting error.");
             }
-          case APIPropertyBaseType.ColourType:
+          case APIPropertyBaseType.Colour:
             {
               if (goo is GH_Colour c)
                 return new AntFarm.API.APIColour(c.Value);
@@ -291,7 +290,7 @@ namespace AntFarmGH
                 AF_CD_ExceptionCode.Failed,
                 "Property values casting error.");
             }
-          case APIPropertyBaseType.DateType:
+          case APIPropertyBaseType.DateTime:
             {
               if (goo is GH_Time d)
                 return d.Value;
@@ -305,7 +304,7 @@ namespace AntFarmGH
                 AF_CD_ExceptionCode.Failed,
                 "Property values casting error.");
             }
-          case APIPropertyBaseType.DoubleType:
+          case APIPropertyBaseType.Float:
             {
               if (goo is GH_Number n)
                 return n.Value;
@@ -319,7 +318,7 @@ namespace AntFarmGH
                 AF_CD_ExceptionCode.Failed,
                 "Property values casting error.");
             }
-          case APIPropertyBaseType.IntType:
+          case APIPropertyBaseType.Int:
             {
               if (goo is GH_Integer i)
                 return i.Value;
@@ -333,7 +332,7 @@ namespace AntFarmGH
                 AF_CD_ExceptionCode.Failed,
                 "Property values casting error.");
             }
-          case APIPropertyBaseType.StringType:
+          case APIPropertyBaseType.String:
             {
               if (goo is GH_String s)
                 return s.Value;
@@ -368,7 +367,7 @@ namespace AntFarmGH
             {
               switch (attributes[i].AttributeType)
               {
-                case APIAttributeType.TextAttribute:
+                case APIAttributeType.Text:
                   {
                     if (values[i] is GH_String s)
                       result.Add(attributes[i].APIAttribute, s.Value);
@@ -377,7 +376,7 @@ namespace AntFarmGH
                         attributes[i].APIAttribute, values[i].ToString());
                     break;
                   }
-                case APIAttributeType.BoolAttribute:
+                case APIAttributeType.Boolean:
                   {
                     if (values[i] is GH_Boolean b)
                       result.Add(attributes[i].APIAttribute, b.Value);
@@ -388,7 +387,7 @@ namespace AntFarmGH
                     }
                     break;
                   }
-                case APIAttributeType.DoubleAttribute:
+                case APIAttributeType.Number:
                   {
                     if (values[i] is GH_Number n)
                       result.Add(attributes[i].APIAttribute, n.Value);
@@ -399,7 +398,7 @@ namespace AntFarmGH
                     }
                     break;
                   }
-                case APIAttributeType.IntAttribute:
+                case APIAttributeType.Integer:
                   {
                     if (values[i] is GH_Integer o)
                       result.Add(attributes[i].APIAttribute, o.Value);
@@ -412,7 +411,7 @@ namespace AntFarmGH
                     }
                     break;
                   }
-                case APIAttributeType.NumberAttribute:
+                case APIAttributeType.Custom:
                   {
                     if (values[i] is GH_Number n)
                       result.Add(attributes[i].APIAttribute, n.Value);
@@ -425,13 +424,13 @@ namespace AntFarmGH
                     }
                     break;
                   }
-                case APIAttributeType.ElementAttribute:
+                case APIAttributeType.Category:
                   {
                     if (values[i] is AF_CD_Element e)
                         result.Add(attributes[i].APIAttribute, e.APIElement);
                     break;
                   }
-                case APIAttributeType.DateAttribute:
+                case APIAttributeType.Time:
                   {
                     if (values[i] is GH_Time t)
                       result.Add(attributes[i].APIAttribute, t.Value);
@@ -563,7 +562,7 @@ namespace AntFarmGH
         foreach (AF_CD_Attribute attribute in attribtues)
         {
           if (attribute.AttributeType ==
-            APIAttributeType.ElementAttribute)
+            APIAttributeType.Category)
           {
             if (attribute.Category != null)
               categories.Add(attribute.Category);
@@ -985,7 +984,7 @@ namespace AntFarmGH
         return;
       switch (type)
       {
-        case APIPropertyBaseType.BoolType:
+        case APIPropertyBaseType.Bool:
           {
             if (value1 is bool b1 &&
               value2 is bool b2)
@@ -1003,10 +1002,10 @@ namespace AntFarmGH
             }
             break;
           }
-        case APIPropertyBaseType.ColourType:
+        case APIPropertyBaseType.Colour:
           {
-            if (value1 is AFColour c1 &&
-              value2 is AFColour c2)
+            if (value1 is AntFarm.API.APIColour c1 &&
+              value2 is AntFarm.API.APIColour c2)
             {
               if (!c1.Equals(c2))
                 throw new AF_CD_Exception(
@@ -1021,7 +1020,7 @@ namespace AntFarmGH
             }
             break;
           }
-        case APIPropertyBaseType.DateType:
+        case APIPropertyBaseType.DateTime:
           {
             if (value1 is DateTime d1 &&
               value2 is DateTime d2)
@@ -1039,7 +1038,7 @@ namespace AntFarmGH
             }
             break;
           }
-        case APIPropertyBaseType.DoubleType:
+        case APIPropertyBaseType.Float:
           {
             if (value1 is double d1 &&
               value2 is double d2)
@@ -1057,7 +1056,7 @@ namespace AntFarmGH
             }
             break;
           }
-        case APIPropertyBaseType.IntType:
+        case APIPropertyBaseType.Int:
           {
             if (value1 is int i1 &&
               value2 is int i2)
@@ -1075,7 +1074,7 @@ namespace AntFarmGH
             }
             break;
           }
-        case APIPropertyBaseType.StringType:
+        case APIPropertyBaseType.String:
           {
             if (value1 is string s1 &&
               value2 is string s2)

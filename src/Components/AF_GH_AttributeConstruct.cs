@@ -200,7 +200,7 @@ namespace AntFarmGH.Components
                             // Category and geometric attributes are rebuilt from the incoming
                             // attribute's data; other types are created anew through the API with
                             // only the name and type.
-                            case AGH.APIAttributeType.category:
+                            case AGH.APIAttributeType.Category:
                                 {
                                     aF_CD_Attribute =
                                         new AF_CD_Attribute(
@@ -209,7 +209,7 @@ namespace AntFarmGH.Components
                                             );
                                     break;
                                 }
-                            case AGH.APIAttributeType.geometric:
+                            case AGH.APIAttributeType.Geometric:
                                 {
                                     aF_CD_Attribute = 
                                         new AF_CD_Attribute(name, attribute.GeometricAttribute);
@@ -259,13 +259,13 @@ namespace AntFarmGH.Components
             {
                 switch (atterTypeEnum)
                 {
-                    case AF.Types.APIAttributeType.category:
+                    case AF.Types.APIAttributeType.Category:
                         {
                             throw new AF_CD_Exception(
                                         AF_CD_ExceptionCode.Failed,
                                         "Attributes of type category can not be associated via string input.");
                         }
-                    case AF.Types.APIAttributeType.geometric:
+                    case AF.Types.APIAttributeType.Geometric:
                         {
                             throw new AF_CD_Exception(
                                         AF_CD_ExceptionCode.Failed,
@@ -298,13 +298,13 @@ namespace AntFarmGH.Components
             AF_CD_Attribute attribute;
             switch (attributeType.AttributeType)
             {
-                case AGH.APIAttributeType.category:
+                case AGH.APIAttributeType.Category:
                     {
                         attribute = new AF_CD_Attribute(
                             AF.AntFarmAPI.AttributeNew(Constants.GetKey(), atterName, attributeType.Category.APICategory));
                         break;
                     }
-                case AGH.APIAttributeType.geometric:
+                case AGH.APIAttributeType.Geometric:
                     {
                         attribute = 
                             new AF_CD_Attribute(atterName, attributeType.GeometricAttributeType);

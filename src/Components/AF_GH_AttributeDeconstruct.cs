@@ -65,12 +65,12 @@ namespace AntFarmGH.Components
                         // attributes; plain types need only the enum value.
                         switch (item.AttributeType)
                         {
-                            case AGH.APIAttributeType.category:
+                            case AGH.APIAttributeType.Category:
                                 {
                                     listType.Add(new AF_CD_AttributeType(item.Category));
                                     break;
                                 }
-                            case AGH.APIAttributeType.geometric:
+                            case AGH.APIAttributeType.Geometric:
                                 {
                                     listType.Add(new AF_CD_AttributeType(item.GeometricAttribute));
                                     break;

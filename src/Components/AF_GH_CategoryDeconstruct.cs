@@ -2,9 +2,7 @@ using AntFarm.API;
 using AntFarm.API.Events;
 using AntFarm.API.Types;
 using AntFarmGH.Components.Attributes;
-using AntFarmGH.Components.Categories;
 using AntFarmGH.Components.Datatypes;
-using AntFarmGH.Components.Elements;
 using AntFarmGH.Properties;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
@@ -162,7 +160,7 @@ namespace AntFarmGH.Components
                 // Collapses the extra path depth that all branches share. The name and colour
                 // trees keep the input paths, so they can end up with a different depth than the
                 // element tree.
-                elementOutStructure.Simplify(GH_SimplificationMode.CollapseAllOvershoot);
+                elementOutStructure.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
                 //set output tree
                 DA.SetDataTree(0, CurrentUsedCategories);
                 DA.SetDataTree(1, individualCategoryPickerOutStructure);

@@ -1,7 +1,6 @@
 using AntFarm.API;
 using AntFarm.API.Events;
 using AntFarmGH.Components.Attributes;
-using AntFarmGH.Components.Categories;
 using AntFarmGH.Components.Datatypes;
 using AntFarmGH.Properties;
 using Grasshopper.Kernel;

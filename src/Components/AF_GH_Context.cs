@@ -57,7 +57,7 @@ namespace AntFarmGH.Components
 
                             IEnumerable<AF_CD_Attribute> quarried = 
                                 from a in dataSet.Attributes
-                                where a.AttributeType == APIAttributeType.Quarry
+                                where a.AttributeType == APIAttributeType.Category
                                 select a;
 
                             // Only quarry attributes carry a category. That category, and every

@@ -1,6 +1,5 @@
 using AntFarm.API;
 using AntFarm.API.Events;
-using AntFarm.Kernel.Types.Common;
 using AntFarmGH.Components.Attributes;
 using AntFarmGH.Components.Datatypes;
 using AntFarmGH.Properties;
@@ -8,7 +7,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using Rhino.DocObjects;
-using Rhino.Runtime;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -383,16 +381,16 @@ namespace AntFarmGH.Components
             if (base.AppendMenuItems(menu))
             {
                 Menu_AppendSeparator(menu);
-                foreach (AntFarm.Kernel.Types.Categories.AFPropertyBaseType propertyBaseType in Enum.GetValues(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType)))
+                foreach (AntFarm.API.Types.APIPropertyBaseType propertyBaseType in Enum.GetValues(typeof(AntFarm.API.Types.APIPropertyBaseType)))
                 {
                     ToolStripMenuItem menuItem;
-                    if (Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType) == Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), PropertyBaseType.BaseType))
+                    if (Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), propertyBaseType) == Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), PropertyBaseType.BaseType))
                     {
-                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true, true);
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), propertyBaseType), MenuItemClick, true, true);
                     }
                     else
                     {
-                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true);
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), propertyBaseType), MenuItemClick, true);
                     }
                 }
             }
@@ -403,16 +401,16 @@ namespace AntFarmGH.Components
         {
             try
             {
-                foreach (AntFarm.Kernel.Types.Categories.AFPropertyBaseType propertyBaseType in Enum.GetValues(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType)))
+                foreach (AntFarm.API.Types.APIPropertyBaseType propertyBaseType in Enum.GetValues(typeof(AntFarm.API.Types.APIPropertyBaseType)))
                 {
                     ToolStripMenuItem menuItem;
-                    if (Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType) == Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), PropertyBaseType))
+                    if (Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), propertyBaseType) == Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), PropertyBaseType))
                     {
-                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true, true);
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), propertyBaseType), MenuItemClick, true, true);
                     }
                     else
                     {
-                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), propertyBaseType), MenuItemClick, true);
+                        menuItem = Menu_AppendItem(menu, Enum.GetName(typeof(AntFarm.API.Types.APIPropertyBaseType), propertyBaseType), MenuItemClick, true);
                     }
                 }
             }
@@ -437,7 +435,7 @@ namespace AntFarmGH.Components
                     if (GH_Utils.SetAllMenuItemsCheck(GH_Utils.GetAllMenuItems(menuItem.Owner), false))
                     {
                         menuItem.Checked = true;
-                        if (Enum.IsDefined(typeof(AntFarm.Kernel.Types.Categories.AFPropertyBaseType), menuItem.Text))
+                        if (Enum.IsDefined(typeof(AntFarm.API.Types.APIPropertyBaseType), menuItem.Text))
                         {
                             if (Enum.TryParse(menuItem.Text, true, out AntFarm.API.Types.APIPropertyBaseType newBaseType))
                             {

@@ -7,9 +7,7 @@ using Grasshopper.Kernel.Types;
 using System.Windows.Forms;
 using AntFarm.API.Types;
 using AntFarmGH.Components.Datatypes;
-using AntFarm.Kernel.Types.Categories;
 using AntFarm.API.Events;
-using AntFarm.Kernel.Types.Common;
 using AntFarm.API;
 
 namespace AntFarmGH.Components
@@ -21,7 +19,7 @@ namespace AntFarmGH.Components
     {
         #region Members
 
-        internal AntFarm.Kernel.Types.Categories.AFPropertyBaseType PropertyBaseType;
+        internal AntFarm.API.Types.APIPropertyBaseType PropertyBaseType;
         internal Guid ClientId = Constants.GetKey();
         internal bool IsMenuSelect = true;
         internal bool IsSingular = true;

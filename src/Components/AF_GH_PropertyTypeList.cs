@@ -1,6 +1,5 @@
 using AntFarm.API;
 using AntFarm.API.Events;
-using AntFarm.Kernel.Types.Common;
 using AntFarmGH.Components.Attributes;
 using AntFarmGH.Components.Datatypes;
 using AntFarmGH.Properties;

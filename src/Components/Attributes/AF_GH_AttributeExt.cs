@@ -39,7 +39,7 @@ namespace AntFarmGH.Components.Attributes
 
             // Geometry attributes also show GeoType, e.g. "Geo - " followed by the GeoType name;
             // every other type shows only its enum name.
-            if (Base.AtterType == APIAttributeType.geometry)
+            if (Base.AtterType == APIAttributeType.Geometric)
             {
                 Base.Message = "Geo - " + Base.GeoType;
             }
@@ -50,6 +50,22 @@ namespace AntFarmGH.Components.Attributes
 
         }
 
+    }
+    public class AF_CA_Settings : GH_ComponentAttributes
+    {
+        private readonly AF_GH_DataSetSettingConstruct Base;
+        public AF_CA_Settings(AF_GH_DataSetSettingConstruct component) : base(component)
+        {
+            Base = component;
+        }
+        /// <summary>
+        /// The message follows the object filter chosen in the Filter menu.
+        /// </summary>
+        protected override void Render(GH_Canvas canvas, System.Drawing.Graphics graphics, GH_CanvasChannel channel)
+        {
+            base.Render(canvas, graphics, channel);
+            Base.Message = Base.ObjFilter.ToString();
+        }
     }
 
 }

@@ -262,6 +262,32 @@ namespace AntFarmGH.Components.Datatypes
         {
             return this;
         }
+
+        public bool CastTo<T>(out T target)
+        {
+            target = default(T);
+            return false;
+        }
+
+        public IGH_GooProxy EmitProxy()
+        {
+            return null;
+        }
+
+        public object ScriptVariable()
+        {
+            return this;
+        }
+
+        public bool Write(GH_IWriter writer)
+        {
+            return false;
+        }
+
+        public bool Read(GH_IReader reader)
+        {
+            return false;
+        }
         #endregion
     }
 }

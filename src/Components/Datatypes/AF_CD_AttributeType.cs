@@ -42,7 +42,7 @@ namespace AntFarmGH.Components.Datatypes
         public AF_CD_AttributeType(APIAttributeType type)
         {
             AttributeType = type;
-            GeometricAttributeType = APIGeometricAttributeType.None;
+            GeometricAttributeType = APIGeometricAttributeType.Undefined;
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace AntFarmGH.Components.Datatypes
         {
             AttributeType =  APIAttributeType.Category;
             Category = category;
-            GeometricAttributeType = APIGeometricAttributeType.None;
+            GeometricAttributeType = APIGeometricAttributeType.Undefined;
         }
         #endregion
 
@@ -112,6 +112,37 @@ namespace AntFarmGH.Components.Datatypes
             {
                 return ex.Message;
             }
+        }
+
+        public IGH_Goo Duplicate()
+        {
+            return this;
+        }
+
+        public bool CastTo<T>(out T target)
+        {
+            target = default(T);
+            return false;
+        }
+
+        public IGH_GooProxy EmitProxy()
+        {
+            return null;
+        }
+
+        public object ScriptVariable()
+        {
+            return this;
+        }
+
+        public bool Write(GH_IWriter writer)
+        {
+            return false;
+        }
+
+        public bool Read(GH_IReader reader)
+        {
+            return false;
         }
         #endregion
     }

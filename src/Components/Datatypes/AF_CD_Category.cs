@@ -1,10 +1,8 @@
 using AntFarm.API;
-using AntFarmGH.Forms;
 using GH_IO;
 using GH_IO.Serialization;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Rhino.NodeInCode;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -182,6 +180,32 @@ namespace AntFarmGH.Components.Datatypes
         public IGH_Goo Duplicate()
         {
             return this;
+        }
+
+        public bool CastTo<T>(out T target)
+        {
+            target = default(T);
+            return false;
+        }
+
+        public IGH_GooProxy EmitProxy()
+        {
+            return null;
+        }
+
+        public object ScriptVariable()
+        {
+            return this;
+        }
+
+        public bool Write(GH_IWriter writer)
+        {
+            return false;
+        }
+
+        public bool Read(GH_IReader reader)
+        {
+            return false;
         }
         #endregion
     }

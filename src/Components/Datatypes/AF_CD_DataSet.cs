@@ -269,7 +269,7 @@ namespace AntFarmGH.Components.Datatypes
                                         case Types.APIAttributeType.Number:
                                             vals[i] = new GH_Number(cnv.ToDouble(System.Globalization.CultureInfo.InvariantCulture));
                                             break;
-                                        case Types.APIAttributeType.Geometry:
+                                        case Types.APIAttributeType.Geometric:
                                             // Only these numeric geometric attributes are mapped.
                                             // Any other kind leaves the slot null.
                                             switch (val.Key.GeometricAttribute)

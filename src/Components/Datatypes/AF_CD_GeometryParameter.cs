@@ -1,8 +1,6 @@
 using Grasshopper;
-using Grasshopper.Documentation;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Rhino.Commands;
 using Rhino.Display;
 using Rhino.Geometry;
 using System;

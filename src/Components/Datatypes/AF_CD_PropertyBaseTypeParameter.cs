@@ -1,5 +1,4 @@
 using AntFarmGH.Properties;
-using Grasshopper.Documentation;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using System;
