@@ -50,7 +50,7 @@ namespace AntFarmGH.Components
                     // dropped.
                     res.AppendRange(goop.Select(g => g.Value), path);
                 }
-                DA.SetDataList(0, res);
+                DA.SetDataTree(0, res);
             }
             catch (ArgumentNullException e)
             {

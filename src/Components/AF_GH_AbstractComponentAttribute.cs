@@ -30,6 +30,7 @@ namespace AntFarmGH.Components
         {
             try
             {
+                CurrentUsedAttributes.Clear();
             }
             catch (AF_CD_Exception)
             {

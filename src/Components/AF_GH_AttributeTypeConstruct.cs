@@ -200,10 +200,10 @@ namespace AntFarmGH.Components
                   AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
                     $"'{str.Value}' is not a valid AntFarm Attribute Type");
               }
-              else if (obj is AF_CD_Category)
+              else if (obj is AF_CD_Category category)
               {
-                // A category input is turned into a geometric type with the current GeoType.
-                tempData.Add(new AF_CD_AttributeType(GeoType));
+                // A category input makes a Category type carrying that category.
+                tempData.Add(new AF_CD_AttributeType(category));
               }
               else if (obj is AF_CD_AttributeType attribute)
               {

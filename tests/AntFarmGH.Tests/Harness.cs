@@ -27,6 +27,14 @@ namespace AntFarmGH.Tests
             return Instances.ActiveCanvas.Document = new GH_Document();
         }
 
+        /// <summary>Runs a check (a static method) in a new application domain, where AntFarm's store is empty.</summary>
+        internal static void InNewDomain(CrossAppDomainDelegate check)
+        {
+            var domain = AppDomain.CreateDomain(Unique("empty"), null, AppDomain.CurrentDomain.SetupInformation);
+            try { domain.DoCallBack(check); }
+            finally { AppDomain.Unload(domain); }
+        }
+
         internal static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         internal static T Add<T>(this GH_Document doc, T obj) where T : IGH_DocumentObject

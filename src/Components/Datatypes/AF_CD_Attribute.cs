@@ -235,11 +235,10 @@ namespace AntFarmGH.Components.Datatypes
             try
             {
                 // The summary shape depends on the type. Geometric attributes add GeoType and
-                // category attributes add the category name. The geometric prefix is "Attribute"
-                // rather than "AntFarm Attribute".
+                // category attributes add the category name.
                 if (APIAttribute.AttributeType == APIAttributeType.Geometric)
                 {
-                    return $"Attribute|DataSetName:{Name}|Type:{APIAttribute.AttributeType}|GeoType:{APIAttribute.GeometricAttribute}";
+                    return $"AntFarm Attribute|DataSetName:{Name}|Type:{APIAttribute.AttributeType}|GeoType:{APIAttribute.GeometricAttribute}";
                 }
                 if (APIAttribute.AttributeType == APIAttributeType.Category)
                 {

@@ -386,12 +386,11 @@ namespace AntFarmGH.Components.Datatypes
         }
 
         /// <summary>
-        /// The last argument is always false, so HasUserStrings from Settings is not passed on
-        /// here. ToAPIDataSetSettings does pass it.
+        /// Passes HasUserStrings from Settings on, as ToAPIDataSetSettings does.
         /// </summary>
         private APIDataSetSettings GetAPIDataSetSettings()
         {
-            return AntFarmAPI.DataSetSettingsNew(Constants.GetKey(), Settings.ObjectFilter, Settings.IsClosed.Value, new APIColour(Settings.Colour), Settings.RowHeight.Value, false);
+            return AntFarmAPI.DataSetSettingsNew(Constants.GetKey(), Settings.ObjectFilter, Settings.IsClosed.Value, new APIColour(Settings.Colour), Settings.RowHeight.Value, Settings.HasUserStrings.Value);
         }
 
         /// <summary>

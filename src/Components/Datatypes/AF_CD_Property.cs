@@ -50,9 +50,8 @@ namespace AntFarmGH.Components.Datatypes
                 propType = AntFarmAPI.PropertyTypeNew(Constants.GetKey(), propertyType.Name, propertyType.PropertyBaseType.BaseType);
             }
             APIProperty = AntFarmAPI.PropertyNew(Constants.GetKey(), name, propType, value);
-            // Here the value is converted with the base type of the wrapped APIPropertyType, which
-            // can differ from the base type just pushed to the API.
-            Value = GH_Utils.ObjectToIGH_Goo(propertyType.APIPropertyType.BaseType, value);
+            // The value is converted with the base type just pushed to the API.
+            Value = GH_Utils.ObjectToIGH_Goo(propertyType.PropertyBaseType.BaseType, value);
         }
 
         public bool IsValid => true;
