@@ -31,8 +31,21 @@ namespace AntFarmGH.Tests
         internal static void InNewDomain(CrossAppDomainDelegate check)
         {
             var domain = AppDomain.CreateDomain(Unique("empty"), null, AppDomain.CurrentDomain.SetupInformation);
-            try { domain.DoCallBack(check); }
+            try { domain.DoCallBack(new DomainCheck { Check = check }.Run); }
             finally { AppDomain.Unload(domain); }
+        }
+
+        /// <summary>Carries a failed check's message out of its domain (xunit's exceptions do not cross).</summary>
+        [Serializable]
+        private sealed class DomainCheck
+        {
+            internal CrossAppDomainDelegate Check;
+
+            internal void Run()
+            {
+                try { Check(); }
+                catch (Exception e) { throw new Exception(e.Message); }
+            }
         }
 
         internal static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 8);

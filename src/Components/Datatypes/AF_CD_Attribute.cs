@@ -107,6 +107,7 @@ namespace AntFarmGH.Components.Datatypes
             // This creates a new API attribute first. The elements from the wrapper category are
             // then converted and written onto that attribute's API category.
             APIAttribute = AntFarmAPI.AttributeNew(Constants.GetKey(), name, category.APICategory);
+            Category = category;
 
             List<APIElement> elements = new();
 
