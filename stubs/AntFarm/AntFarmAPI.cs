@@ -69,12 +69,6 @@ namespace AntFarm.API
             lock (Sync) return ClientOf(key).Colour?.Copy();
         }
 
-        // Host side.
-        public static string ClientName(Guid key)
-        {
-            lock (Sync) return ClientOf(key).Name;
-        }
-
         private static Client ClientOf(Guid key) =>
             Clients.TryGetValue(key, out Client client) ? client : throw Failed($"Client key '{key}' is not registered.");
 

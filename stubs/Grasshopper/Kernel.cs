@@ -584,7 +584,6 @@ namespace Grasshopper.Kernel
             internal GH_ParamManager(GH_Component owner, GH_ParameterSide side) { this.owner = owner; this.side = side; }
 
             private List<IGH_Param> List => side == GH_ParameterSide.Input ? owner.Params.Input : owner.Params.Output;
-            public int ParamCount => List.Count;
             public IGH_Param this[int index] => List[index];
 
             public int AddParameter(IGH_Param parameter, string name, string nickname, string description, GH_ParamAccess access)
