@@ -60,8 +60,9 @@ namespace AntFarmGH.Components
       if (e.ParameterSide != GH_ParameterSide.Input)
         return;
 
-      // Disconnecting every source resets the type, so a stale menu choice does not come back.
-      if (e.Parameter.SourceCount == 0)
+      // Disconnecting every source resets the type, so a stale menu choice does not come back. In
+      // menu mode nothing was connected, so a change there keeps the menu choice.
+      if (e.Parameter.SourceCount == 0 && !this.IsMenuSelect)
       {
         try
         {

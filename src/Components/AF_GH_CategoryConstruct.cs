@@ -244,12 +244,13 @@ namespace AntFarmGH.Components
           return elements.get_DataList(0);
         }
 
-        // When the total category count equals the element branch count, category j reads branch
-        // {j}. Otherwise it reads the category path extended by j, e.g. {0} with j = 2 gives
-        // {0;2}.
+        // When the total category count equals the element branch count, the n-th category over
+        // all branches reads branch {n}; the earlier branches' categories are already in
+        // CurrentUsedCategories. Otherwise category j reads the category path extended by j,
+        // e.g. {0} with j = 2 gives {0;2}.
         if (categoryCount == elements.PathCount)
         {
-          var singlePath = new GH_Path(index);
+          var singlePath = new GH_Path(this.CurrentUsedCategories.DataCount + index);
 
           if (elements.PathExists(singlePath))
           {

@@ -93,14 +93,30 @@ namespace AntFarmGH.Components
 
                         // All queued data sets, categories and property types go through this
                         // single commit. FlushForCommit runs only if the commit returns without an
-                        // APIException. On failure, the queues and component mappings stay in
-                        // place for the next idle tick.
+                        // APIException. On failure, every component whose item was queued shows
+                        // the error and the queues are emptied, so the failed commit (and its bake)
+                        // is not repeated on the next idle tick.
                         OnIdleSchema.Commit(true);
 
                         FlushForCommit();
 
                     }
-                    catch (APIException) { }
+                    catch (APIException ex)
+                    {
+                        IEnumerable<AF_GH_AbstractComponent> queued = ComponentDataSetMappings.Where(m => BakeDataSets.ContainsKey(m.Key)).SelectMany(m => m.Value)
+                            .Concat<AF_GH_AbstractComponent>(ComponentCategoryMappings.Where(m => BakeCategories.ContainsKey(m.Key)).SelectMany(m => m.Value))
+                            .Concat(ComponentPropertyTypeMappings.Where(m => BakePropertyTypes.ContainsKey(m.Key)).SelectMany(m => m.Value));
+
+                        foreach (var component in queued.Distinct().ToList())
+                        {
+                            component.DisplayRunTimeMessage(ex);
+                            component.OnDisplayExpired(true);
+                        }
+
+                        BakeDataSets.Clear();
+                        BakeCategories.Clear();
+                        BakePropertyTypes.Clear();
+                    }
                 }
             }
         }

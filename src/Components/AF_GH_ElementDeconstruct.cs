@@ -65,10 +65,6 @@ public class AF_GH_ElementDeconstruct : AF_GH_AbstractComponentAttribute
         colours.AppendRange(colour, path);
       }
 
-      // Collapses path segments that are shared by every branch, which can shorten the {path;j}
-      // paths built above.
-      properties.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
-
       // The input tree is passed through unchanged, nulls included.
       DA.SetDataTree(0, goos);
       DA.SetDataTree(1, names);

@@ -129,9 +129,9 @@ public class AF_GH_PropertyConstruct : AF_GH_AbstractComponent
         var values = goos.get_DataList(path);
         return GH_Utils.IGH_GooToObject(propertyType.PropertyBaseType.BaseType, values[index]);
       }
-      // This looks up the path at pathIndex in the value tree itself, so when the value tree has
-      // fewer branches than pathIndex this can throw.
-      if (goos.PathExists(goos.get_Path(pathIndex)))
+      // This looks up the path at pathIndex in the value tree itself, when the value tree has
+      // that many branches.
+      if (pathIndex < goos.PathCount && goos.PathExists(goos.get_Path(pathIndex)))
       {
         var values = goos.get_DataList(goos.get_Path(pathIndex));
         return GH_Utils.IGH_GooToObject(propertyType.PropertyBaseType.BaseType, values[index]);

@@ -10,6 +10,7 @@ using Rhino.DocObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 
@@ -231,11 +232,16 @@ namespace AntFarmGH.Components
                             {
                                 if (goos2.Count == 1)
                                 {
+                                    IGH_Goo branchBaseType = goos2[0];
                                     goos2 = new List<IGH_Goo>();
                                     for (int k = 0; k < goos1.Count; k++)
                                     {
-                                        goos2.Add(structure2.get_FirstItem(true));
+                                        goos2.Add(branchBaseType);
                                     }
+                                }
+                                else
+                                {
+                                    throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input not matching.");
                                 }
                             }
                         }
@@ -539,7 +545,9 @@ namespace AntFarmGH.Components
             if (reader.ItemExists("PropertyBaseType"))
             {
                 System.IO.MemoryStream ms = new();
-                BinaryFormatter formatter = new();
+                // The binder rejects any type but the base type, so stored bytes cannot
+                // instantiate other classes.
+                BinaryFormatter formatter = new() { Binder = new PropertyBaseTypeBinder() };
                 byte[] data = reader.GetByteArray("PropertyBaseType");
                 ms.Write(data, 0, data.Length);
                 ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -548,6 +556,25 @@ namespace AntFarmGH.Components
             }
 
             return base.Read(reader);
+        }
+
+        // only allows the property base type and its enum to be read from stored data
+        private sealed class PropertyBaseTypeBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName == typeof(AF_CD_PropertyBaseType).FullName)
+                {
+                    return typeof(AF_CD_PropertyBaseType);
+                }
+                if (typeName == typeof(AntFarm.API.Types.APIPropertyBaseType).FullName)
+                {
+                    return typeof(AntFarm.API.Types.APIPropertyBaseType);
+                }
+
+                // Throwing here aborts the read of the whole component.
+                throw new SerializationException("Unexpected type in stored property base type.");
+            }
         }
 
         #endregion Context Save and Load

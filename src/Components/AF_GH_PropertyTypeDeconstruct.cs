@@ -108,6 +108,7 @@ namespace AntFarmGH.Components
 
                 foreach (AF_CD_PropertyType gH_PropertyType in goos1)
                 {
+                    if (gH_PropertyType == null) continue;
                     ghString.Add(new GH_String(gH_PropertyType.APIPropertyType.Name));
                     ghBaseType.Add(gH_PropertyType.PropertyBaseType);
                 }

@@ -3,6 +3,7 @@ using AntFarm.API;
 using AntFarmGH.Components;
 using AntFarmGH.Components.Datatypes;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Rhino;
@@ -45,6 +46,15 @@ namespace AntFarmGH.Tests
             Assert.Equal(Color.Red.ToArgb(), copy.Colour.Value.ToArgb());
             Assert.Empty(created.Errors());
             Assert.Empty(copied.Errors());
+
+            // As many element branches as categories: each category, whatever its branch, takes its own.
+            var elements = doc.Add(new AF_GH_ElementConstruct());
+            doc.FeedTree(elements, 0, (new GH_Path(0), new object[] { "Door" }), (new GH_Path(1), new object[] { "Window" }));
+            var byBranch = doc.Add(new AF_GH_CategoryConstruct());
+            doc.FeedTree(byBranch, 0, (new GH_Path(0), new object[] { Harness.Unique("A") }), (new GH_Path(1), new object[] { Harness.Unique("B") }));
+            Harness.Wire(elements, 0, byBranch, 1);
+            doc.NewSolution(false);
+            Assert.Equal(new[] { "Door", "Window" }, byBranch.Out<AF_CD_Category>(0).Select(c => Assert.Single(c.Elements).Name));
         }
 
         [Fact]

@@ -200,6 +200,30 @@ namespace AntFarmGH.Tests
         }
 
         [Fact]
+        public void AFailedCommitIsShownOnItsComponentAndNeitherRetriedNorBakedAgain()
+        {
+            Settle();
+            var doc = Harness.NewDocument();
+            var set = Harness.Unique("Set");
+            var dataSet = New<AF_GH_DataSetConstruct>(doc, set);
+            // SQLite takes column names without case, so the data set's table cannot be written.
+            var attributes = New<AF_GH_AttributeConstruct>(doc, "Room", "ROOM");
+            doc.Feed(attributes, 1, "Text", "Text");
+            Harness.Wire(attributes, 0, dataSet, 2);
+            doc.Feed(dataSet, 3, new Rhino.Geometry.Point3d(1, 2, 3));
+            doc.NewSolution(true);
+            int objects = RhinoDoc.ActiveDoc.Objects.Count();
+
+            Bake(dataSet);
+            RhinoApp.RaiseIdle();
+            RhinoApp.RaiseIdle();
+
+            Assert.Contains("duplicate column", Assert.Single(dataSet.Errors()));
+            Assert.DoesNotContain(set, AntFarmAPI.DataSetGetNames(Key, true));
+            Assert.Equal(objects + 1, RhinoDoc.ActiveDoc.Objects.Count());
+        }
+
+        [Fact]
         public void ADataSetCommitsTheCategoryOfItsCategoryAttributeWithItsPropertyTypes()
         {
             Settle();

@@ -82,6 +82,18 @@ namespace AntFarmGH.Tests
             Assert.Equal(new object[] { a }, get.Tree(2).get_Branch(new GH_Path(0, 0)).Cast<object>());
             Assert.Equal(new object[] { b }, get.Tree(2).get_Branch(new GH_Path(0, 1)).Cast<object>());
             Assert.Equal(new object[] { a, b }, get.Tree(2).get_Branch(new GH_Path(1, 0)).Cast<object>());
+
+            // Elements of one branch get their properties back when rebuilt from what Get Element gives.
+            var one = doc.Add(new AF_GH_ElementConstruct());
+            doc.Feed(one, 0, "Kitchen", "Bath");
+            doc.FeedTree(one, 1, (new GH_Path(0, 0), new object[] { a }), (new GH_Path(0, 1), new object[] { b }));
+            var getOne = doc.Add(new AF_GH_ElementDeconstruct());
+            Harness.Wire(one, 0, getOne, 0);
+            var rebuilt = doc.Add(new AF_GH_ElementConstruct());
+            Harness.Wire(getOne, 1, rebuilt, 0);
+            Harness.Wire(getOne, 2, rebuilt, 1);
+            doc.NewSolution(false);
+            Assert.Equal(new[] { a, b }, rebuilt.Out<AF_CD_Element>(0).Select(e => Assert.Single(e.Properties)));
         }
     }
 }

@@ -107,6 +107,22 @@ namespace AntFarmGH.Tests
             }
         }
 
+        [Fact]
+        public void NewPropertyWithFewerValueBranchesThanNamesLeavesTheRestWithoutValue()
+        {
+            var doc = Harness.NewDocument();
+            var type = doc.Add(new AF_GH_PropertyTypeConstruct());
+            doc.Feed(type, 0, Harness.Unique("Note"));
+            var property = doc.Add(new AF_GH_PropertyConstruct());
+            doc.FeedTree(property, 0, (new GH_Path(0), new object[] { "a" }), (new GH_Path(1), new object[] { "b" }));
+            Harness.Wire(type, 0, property, 1);
+            doc.Feed(property, 2, "x");
+            doc.NewSolution(true);
+
+            Assert.Equal(new[] { "x", null }, property.Out<AF_CD_Property>(0).Select(p => p.APIProperty.Value as string));
+            Assert.Empty(property.Errors());
+        }
+
         private static string[] TypesFound(GH_Document doc, params (GH_Path, object[])[] types)
         {
             var property = doc.Add(new AF_GH_PropertyConstruct());

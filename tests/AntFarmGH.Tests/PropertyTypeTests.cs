@@ -1,3 +1,5 @@
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using AntFarm.API;
 using AntFarm.API.Types;
 using AntFarmGH.Components;
@@ -49,6 +51,26 @@ namespace AntFarmGH.Tests
             var read = new AF_GH_PropertyTypeConstruct();
             read.Read(chunk);
             Assert.Equal(APIPropertyBaseType.Int, read.PropertyBaseType.BaseType);
+
+            // Stored bytes of any other type are refused, not made.
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, new List<string> { "Int" });
+            var other = new GH_Chunk();
+            other.SetByteArray("PropertyBaseType", stream.ToArray());
+            Assert.Throws<SerializationException>(() => new AF_GH_PropertyTypeConstruct().Read(other));
+        }
+
+        [Fact]
+        public void NewPropertyTypeGivesEachBranchItsOwnSingleBaseType()
+        {
+            var doc = Harness.NewDocument();
+            var type = doc.Add(new AF_GH_PropertyTypeConstruct());
+            doc.FeedTree(type, 0, (new GH_Path(0), new object[] { Harness.Unique("A") }), (new GH_Path(1), new object[] { Harness.Unique("B"), Harness.Unique("C") }));
+            doc.FeedTree(type, 1, (new GH_Path(0), new object[] { "Int" }), (new GH_Path(1), new object[] { "Float" }));
+            doc.NewSolution(true);
+
+            Assert.Equal(new[] { APIPropertyBaseType.Int, APIPropertyBaseType.Float, APIPropertyBaseType.Float },
+                type.Out<AF_CD_PropertyType>(0).Select(t => t.PropertyBaseType.BaseType).ToArray());
         }
 
         [Fact]
