@@ -21,12 +21,13 @@ namespace AntFarmGH
 {
   internal class GH_Utils
   {
+    // One generator for all calls: new ones made in quick succession share a time-based seed.
+    private static readonly Random random = new Random();
+
     internal static GH_Colour GetRandSystemColor()
     {
       try
       {
-        Random random = new Random();
-
         return new GH_Colour(
           Color.FromArgb(
             Convert.ToByte(random.Next(256)),
@@ -228,7 +229,8 @@ namespace AntFarmGH
           }
           if (group.Objects.Count > 0)
           {
-            geometricGoo = group;
+            // The definition's geometry is placed where the instance is.
+            geometricGoo = group.Transform(instance.InstanceXform);
             return true;
 
           }
@@ -681,6 +683,12 @@ namespace AntFarmGH
               "Element name '" +
               element1.APIElement.Name +
               " more than once in list.");
+          if (element2.Count == 0)
+            throw new AF_CD_Exception(
+              AF_CD_ExceptionCode.Failed,
+              "Element name '" +
+              element1.APIElement.Name +
+              " not in list.");
 
           CompareCategoryElements(
             element1, element2[0]);
@@ -723,6 +731,12 @@ namespace AntFarmGH
               "Element name '" +
               element1.Name +
               " more than once in list.");
+          if (element2.Count == 0)
+            throw new AF_CD_Exception(
+              AF_CD_ExceptionCode.Failed,
+              "Element name '" +
+              element1.Name +
+              " not in list.");
 
           CompareCategoryElements(
             element1, element2[0]);
@@ -806,6 +820,14 @@ namespace AntFarmGH
               property1.APIProperty.Name +
               " more than once in list.");
           }
+          if (property2.Count == 0)
+          {
+            throw new AF_CD_Exception(
+              AF_CD_ExceptionCode.Failed,
+              "Element property name '" +
+              property1.APIProperty.Name +
+              " not in list.");
+          }
           CompareCategoryElementProperties(
             property1, property2[0]);
         }
@@ -845,6 +867,14 @@ namespace AntFarmGH
               "Element property name '" +
               property1.Name +
               " more than once in list.");
+          }
+          if (property2.Count == 0)
+          {
+            throw new AF_CD_Exception(
+              AF_CD_ExceptionCode.Failed,
+              "Element property name '" +
+              property1.Name +
+              " not in list.");
           }
           CompareCategoryElementProperties(
             property1, property2[0]);

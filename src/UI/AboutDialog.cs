@@ -31,11 +31,11 @@ namespace AntFarmGH.UI
                 // The splash bitmap is scaled to the dialog size and converted to an Eto image on
                 // every paint, since the resource is a System.Drawing bitmap and Eto cannot draw
                 // it directly.
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(AntFarmGH.Properties.Resources.gh_antfarm, new System.Drawing.Size(dialogWidth, dialogHeight));
+                using System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(AntFarmGH.Properties.Resources.gh_antfarm, new System.Drawing.Size(dialogWidth, dialogHeight));
 
                 System.Drawing.ImageConverter converter = new System.Drawing.ImageConverter();
                 byte[] imgData = (byte[])converter.ConvertTo(bitmap, typeof(byte[]));
-                Image image = new Eto.Drawing.Bitmap(imgData);
+                using Image image = new Eto.Drawing.Bitmap(imgData);
 
                 e.Graphics.DrawImage(image, new PointF(0, 0));
             };

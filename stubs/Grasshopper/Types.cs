@@ -476,6 +476,12 @@ namespace Grasshopper.Kernel.Types
             group.Objects.AddRange(m_value.Select(o => o?.DuplicateGeometry()));
             return group;
         }
+        // Members the stand-in cannot transform (all but points) stay as they are.
+        public override IGH_GeometricGoo Transform(Transform xform)
+        {
+            for (int i = 0; i < m_value.Count; i++) m_value[i] = m_value[i]?.Transform(xform) ?? m_value[i];
+            return this;
+        }
         public override string ToString() => $"Group ({m_value.Count} objects)";
     }
 }

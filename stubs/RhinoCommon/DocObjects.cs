@@ -34,6 +34,8 @@ namespace Rhino.DocObjects
     {
         public InstanceObject() => ObjectType = ObjectType.InstanceReference;
         public InstanceDefinition InstanceDefinition { get; set; }
+        // Host side sets where the instance is placed.
+        public Transform InstanceXform { get; set; }
     }
 
     public class InstanceDefinition

@@ -128,6 +128,18 @@ namespace AntFarmGH.Tests
         }
 
         [Fact]
+        public void AntFarmDataRefusesCastsFromOtherDataAndAnAttributeDuplicatesIntoACopy()
+        {
+            foreach (IGH_Goo goo in new IGH_Goo[] { new AF_CD_Attribute(), new AF_CD_AttributeType(), new AF_CD_Category(), new AF_CD_DataSet(), new AF_CD_Property(), new AF_CD_PropertyBaseType() })
+                Assert.False(goo.CastFrom(new GH_Number(1)));
+
+            var room = new AF_CD_Attribute(AntFarm.API.AntFarmAPI.AttributeNew(Constants.GetKey(), "Room", APIAttributeType.Text));
+            var copy = (AF_CD_Attribute)room.Duplicate();
+            copy.ChangeAtterType(new AF_CD_Attribute(AntFarm.API.AntFarmAPI.AttributeNew(Constants.GetKey(), "Size", APIAttributeType.Number)));
+            Assert.Equal((APIAttributeType.Text, APIAttributeType.Number), (room.AttributeType, copy.AttributeType));
+        }
+
+        [Fact]
         public void GetAttributeGivesNamesAndTypes()
         {
             var doc = Harness.NewDocument();

@@ -54,6 +54,9 @@ namespace AntFarmGH.Tests
             Assert.Equal(new[] { "Kitchen Bath" }, Rows(dataSet));
 
             var baked = Bake(dataSet);
+            // The baked data set keys its values by the new ids too, so it synchronizes again.
+            Assert.Equal(baked.Select(o => o.Id).OrderBy(id => id), made.Values.Keys.OrderBy(id => id));
+            made.Synchronize();
             var records = AntFarmAPI.DataSetGet(Constants.GetKey(), name).GetRecords();
             Assert.Equal(baked.Select(o => o.Id).OrderBy(id => id), records.Keys.OrderBy(id => id));
             foreach (var (at, room) in new[] { (O, "Kitchen"), (P, "Bath") })

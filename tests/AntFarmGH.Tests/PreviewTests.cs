@@ -54,6 +54,20 @@ namespace AntFarmGH.Tests
             Assert.Contains("ShadeMaterial_Selected", selected);
         }
 
+        [Fact]
+        public void GeometryParameterClipsToAllItsGeometryAndSkipsEmptyItems()
+        {
+            var geometry = new AF_CD_GeometryParameter();
+            geometry.SetPersistentData(new Point3d(-1, 5, 2), Brep.CreateFromBox(new Box(new BoundingBox(new Point3d(0, 0, 0), new Point3d(1, 1, 1)))));
+            geometry.PersistentData.Append(null);
+            var doc = Harness.NewDocument();
+            doc.Add(geometry);
+            doc.NewSolution(true);
+
+            Assert.Equal((new Point3d(-1, 0, 0), new Point3d(1, 5, 2)), (geometry.ClippingBox.Min, geometry.ClippingBox.Max));
+            Assert.Equal(new[] { "WireColour", "ShadeMaterial" }, Draw(geometry));
+        }
+
         /// <summary>Draws both passes and lists which colours the parameter read, as the pipeline does not record them.</summary>
         private static List<string> Draw(IGH_PreviewObject preview)
         {

@@ -4,6 +4,8 @@ using AntFarm.API.Types;
 using AntFarmGH.Components.Datatypes;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
+using Rhino.DocObjects;
+using Rhino.Geometry;
 using Xunit;
 using A = AntFarm.API.Types.APIAttributeType;
 
@@ -101,6 +103,19 @@ namespace AntFarmGH.Tests
             var fromText = GH_Utils.GetValues(new List<IGH_Goo>
                 { new GH_Integer(7), new GH_String("true"), new GH_String("1.5"), new GH_String("2"), new GH_String("2.5"), new GH_String("2024-05-01") }, attributes);
             Assert.Equal(new object[] { "7", true, 1.5, 2, 2.5f, time }, attributes.Take(6).Select(a => fromText[a.APIAttribute]));
+        }
+
+        [Fact]
+        public void ABlockInstanceGivesItsDefinitionsGeometryWhereTheInstanceIsPlaced()
+        {
+            var instance = new InstanceObject
+            {
+                InstanceDefinition = new InstanceDefinition(new[] { new RhinoObject { Geometry = new Rhino.Geometry.Point(new Point3d(1, 2, 3)), ObjectType = ObjectType.Point } }),
+                InstanceXform = Transform.Translation(10, 0, 0),
+            };
+
+            Assert.True(GH_Utils.ConvertRhinoObjectToGeometricGoo(instance, out IGH_GeometricGoo goo));
+            Assert.Equal(new Point3d(11, 2, 3), Assert.IsType<GH_Point>(Assert.Single(Assert.IsType<GH_GeometryGroup>(goo).Objects)).Value);
         }
 
         [Fact]

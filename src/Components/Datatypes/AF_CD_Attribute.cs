@@ -169,13 +169,14 @@ namespace AntFarmGH.Components.Datatypes
             try
             {
                 // A new API attribute is created under the current Name with the type taken from
-                // the argument. The previous API attribute is simply replaced. Category is only
-                // updated in the category branch, so it keeps its old value otherwise.
+                // the argument. The previous API attribute is simply replaced. Category is set in
+                // the category branch and cleared otherwise.
                 switch (attribute.AttributeType)
                 {
                     case APIAttributeType.Geometric:
                         AttributeType = attribute.AttributeType;
                         APIAttribute = AntFarmAPI.AttributeNew(Constants.GetKey(), Name, attribute.GeometricAttribute);
+                        Category = null;
                         break;
                     case APIAttributeType.Category:
                         AttributeType = attribute.AttributeType;
@@ -185,6 +186,7 @@ namespace AntFarmGH.Components.Datatypes
                     default:
                         AttributeType = attribute.AttributeType;
                         APIAttribute = AntFarmAPI.AttributeNew(Constants.GetKey(), Name, attribute.AttributeType);
+                        Category = null;
                         break;
                 }
             }
@@ -212,7 +214,7 @@ namespace AntFarmGH.Components.Datatypes
 
         /// <summary>
         /// Only GH_String input is accepted, and it creates a new API attribute of the enum's
-        /// default type under that name. Any other input throws instead of returning false.
+        /// default type under that name. Any other input returns false.
         /// </summary>
         public bool CastFrom(object source)
         {
@@ -225,9 +227,7 @@ namespace AntFarmGH.Components.Datatypes
             }
             else
             {
-                // Else handle conversion failures.
-                string msg = "Input could not be casted.";
-                throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, msg);
+                return false;
             }
         }
 
@@ -256,11 +256,12 @@ namespace AntFarmGH.Components.Datatypes
         }
 
         /// <summary>
-        /// No copy is made, so every holder of the duplicate shares and mutates the same instance.
+        /// A shallow copy, so a later ChangeAtterType on one holder's copy leaves the others as they
+        /// are.
         /// </summary>
         public IGH_Goo Duplicate()
         {
-            return this;
+            return (AF_CD_Attribute)MemberwiseClone();
         }
 
         public bool CastTo<T>(out T target)

@@ -78,7 +78,7 @@ namespace AntFarmGH.Components.Datatypes
         }
         /// <summary>
         /// Only a category casts. It becomes a Category type and GeometricAttributeType is left as
-        /// it was. Other sources throw rather than return false.
+        /// it was. Other sources return false.
         /// </summary>
         public bool CastFrom(object source)
         {
@@ -90,8 +90,7 @@ namespace AntFarmGH.Components.Datatypes
             }
             else
             {
-                string msg = $"Unable to cast object '{source}' to Attribute Type.";
-                throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, msg);
+                return false;
             }
         }
 

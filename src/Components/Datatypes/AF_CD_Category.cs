@@ -154,13 +154,12 @@ namespace AntFarmGH.Components.Datatypes
         public string TypeDescription => "AntFarm Category Type";
 
         /// <summary>
-        /// Every cast into a category throws, so categories can only come from another category
+        /// Every cast into a category fails, so categories can only come from another category
         /// output.
         /// </summary>
         public bool CastFrom(object source)
         {
-            string msg = $"Unable to cast object '{source}' to Category.";
-            throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, msg);
+            return false;
         }
 
         public bool IsValid => true;

@@ -394,8 +394,8 @@ namespace AntFarmGH.Components.Datatypes
         }
 
         /// <summary>
-        /// Baking gives the objects new ids, so each record is re-keyed under its new id and keeps
-        /// its values. Geometry and Values still hold the old ids afterwards.
+        /// Baking gives the objects new ids, so each record and its Values entry are re-keyed under
+        /// the new id (the geometry takes it when baked) and keep their values.
         /// </summary>
         internal void Bake(RhinoDoc doc, ObjectAttributes att)
         {
@@ -410,6 +410,9 @@ namespace AntFarmGH.Components.Datatypes
                     if (Records.Remove(previousId))
                     {
                         Records.Add(newId, AntFarmAPI.RecordNew(newId, record.Values));
+                        List<IGH_Goo> values = Values[previousId];
+                        Values.Remove(previousId);
+                        Values.Add(newId, values);
                     }
                 }
             }
@@ -472,13 +475,12 @@ namespace AntFarmGH.Components.Datatypes
         }
 
         /// <summary>
-        /// Any cast into this type throws instead of returning false, which rejects every value
-        /// that is not already an AF_CD_DataSet.
+        /// Any cast into this type returns false, which rejects every value that is not already an
+        /// AF_CD_DataSet.
         /// </summary>
         public bool CastFrom(object source)
         {
-            string msg = "Unable to cast object '" + source.ToString() + "' to DataSet.";
-            throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, msg);
+            return false;
         }
 
         public bool CastTo<T>(out T target)

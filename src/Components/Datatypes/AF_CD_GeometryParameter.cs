@@ -6,6 +6,7 @@ using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 
 namespace AntFarmGH.Components.Datatypes
 {
@@ -54,9 +55,9 @@ namespace AntFarmGH.Components.Datatypes
         #region IGH_PreviewObject
         bool hidden = false;
         /// <summary>
-        /// An empty clipping box means this parameter adds nothing to the viewport clipping bounds.
+        /// The clipping box holds every item's geometry, so the viewport does not clip it away.
         /// </summary>
-        public BoundingBox ClippingBox => BoundingBox.Empty;
+        public BoundingBox ClippingBox => m_data.FlattenData().Where(d => d?.Value != null).Aggregate(BoundingBox.Empty, (box, d) => BoundingBox.Union(box, d.ClippingBox));
 
         public bool Hidden { get => hidden; set => hidden = value; }
 
@@ -82,9 +83,9 @@ namespace AntFarmGH.Components.Datatypes
             // builds n+1 flattened lists.
             for (int i = 0; i < m_data.FlattenData().Count; i++)
             {
-                // This reads data.Value without a null check, so an empty item or a wrapper with
-                // no Value throws here.
+                // An empty item is skipped; a wrapper with no Value matches no branch below.
                 var data = m_data.FlattenData()[i];
+                if (data == null) continue;
                 if (data.Value is GH_Point)
                 {
                     var point = data.Value as GH_Point;
@@ -167,6 +168,7 @@ namespace AntFarmGH.Components.Datatypes
             for (int i = 0; i < m_data.FlattenData().Count; i++)
             {
                 var data = m_data.FlattenData()[i];
+                if (data == null) continue;
 
                 if (data.Value is GH_Box)
                 {

@@ -67,12 +67,11 @@ namespace AntFarmGH.Components.Datatypes
 
 
         /// <summary>
-        /// Casting into this type always throws, and it throws a NullReferenceException instead
-        /// when source is null.
+        /// Casting into this type always fails.
         /// </summary>
         public bool CastFrom(object source)
         {
-            throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Unable to cast object '" +source.ToString()+  "' to Property.");
+            return false;
         }
 
         public override string ToString()

@@ -37,8 +37,7 @@ namespace AntFarmGH.Components.Datatypes
 
         /// <summary>
         /// Only GH_String input is accepted; it is parsed case-insensitively against the enum
-        /// names. A string that does not match returns false, any other input throws, and a null
-        /// source throws a NullReferenceException.
+        /// names. A string that does not match, and any other input, returns false.
         /// </summary>
         public bool CastFrom(object source)
         {
@@ -54,8 +53,7 @@ namespace AntFarmGH.Components.Datatypes
                     }
                     return false;
                 }
-                var str = "Unable to cast object '" +source.ToString() + "' to AntFarm Property Base Type.";
-                throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, str);
+                return false;
             }
             catch (ArgumentException ex)
             {
