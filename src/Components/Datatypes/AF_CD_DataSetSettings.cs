@@ -121,7 +121,7 @@ namespace AntFarmGH.Components.Datatypes
     internal static class AF_CD_DataSetSettingsExtensions
     {
         /// <summary>
-        /// Unlike the data set's own conversion, this passes HasUserStrings through.
+        /// Passes HasUserStrings through, as the data set's own conversion does.
         /// </summary>
         internal static APIDataSetSettings ToAPIDataSetSettings(this AF_CD_DataSetSettings settings)
         {

@@ -7,7 +7,7 @@ using System.Drawing;
 namespace AntFarmGH.Components.Datatypes
 {
     /// <summary>
-    /// Persistent parameter for AF_CD_Property. Because AF_CD_Property.CastFrom always throws, any
+    /// Persistent parameter for AF_CD_Property. Because AF_CD_Property.CastFrom refuses every value, any
     /// value pushed into it through a cast fails.
     /// </summary>
     public class AF_CD_PropertyParameter : GH_PersistentParam<AF_CD_Property>
