@@ -10,12 +10,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Attributes = AntFarm.API;
-
-using GH_Exception = Grasshopper.Kernel.GH_RuntimeMessageLevel;
-using AF_CD_Exception = AntFarmGH.Components.Datatypes.AF_CD_Exception;
-using AF_FarmException = AntFarm.API.APIException;
-using AF_Exception = AntFarm.API.APIExceptionCode;
 
 namespace AntFarmGH
 {
@@ -112,49 +106,49 @@ namespace AntFarmGH
       }
     }
     
-    internal static AF_CD_ExceptionCode ConvertAPIExceptionCodeToAF_CD_ExceptionCode(AF_Exception code) 
+    internal static AF_CD_ExceptionCode ConvertAPIExceptionCodeToAF_CD_ExceptionCode(AntFarm.API.APIExceptionCode code) 
     {
       switch(code)
       {
-        case AF_Exception.Canceled:
+        case AntFarm.API.APIExceptionCode.Canceled:
           return AF_CD_ExceptionCode.Canceled;
-        case AF_Exception.Failed:
+        case AntFarm.API.APIExceptionCode.Failed:
           return AF_CD_ExceptionCode.Failed;
-        case AF_Exception.None:
+        case AntFarm.API.APIExceptionCode.None:
           return AF_CD_ExceptionCode.None;
-        case AF_Exception.Information:
+        case AntFarm.API.APIExceptionCode.Information:
           return AF_CD_ExceptionCode.Information;
-        case AF_Exception.Exclamation:
+        case AntFarm.API.APIExceptionCode.Exclamation:
           return AF_CD_ExceptionCode.Exclamation;
-        case AF_Exception.Warning:
+        case AntFarm.API.APIExceptionCode.Warning:
           return AF_CD_ExceptionCode.Warning;
-        case AF_Exception.Success:
+        case AntFarm.API.APIExceptionCode.Success:
           return AF_CD_ExceptionCode.Success;
         default:
           return AF_CD_ExceptionCode.None;
       }
     }
 
-    internal static GH_Exception ConvertAF_CD_ExceptionCodeToGH_RuntimeMessageLevel(AF_CD_ExceptionCode code)
+    internal static GH_RuntimeMessageLevel ConvertAF_CD_ExceptionCodeToGH_RuntimeMessageLevel(AF_CD_ExceptionCode code)
     {
       switch (code)
       {
         case AF_CD_ExceptionCode.Canceled:
-          return GH_Exception.Blank;
+          return GH_RuntimeMessageLevel.Blank;
         case AF_CD_ExceptionCode.Failed:
-          return GH_Exception.Error;
+          return GH_RuntimeMessageLevel.Error;
         case AF_CD_ExceptionCode.None:
-          return GH_Exception.Blank;
+          return GH_RuntimeMessageLevel.Blank;
         case AF_CD_ExceptionCode.Exclamation:
-          return GH_Exception.Remark;
+          return GH_RuntimeMessageLevel.Remark;
         case AF_CD_ExceptionCode.Information:
-          return GH_Exception.Remark;
+          return GH_RuntimeMessageLevel.Remark;
         case AF_CD_ExceptionCode.Success:
-          return GH_Exception.Remark;
+          return GH_RuntimeMessageLevel.Remark;
         case AF_CD_ExceptionCode.Warning:
-          return GH_Exception.Warning;
+          return GH_RuntimeMessageLevel.Warning;
         default:
-          return GH_Exception.Blank;
+          return GH_RuntimeMessageLevel.Blank;
       }
     }
 
@@ -170,10 +164,7 @@ namespace AntFarmGH
             {
               if (value is AntFarm.API.APIColour c)
               {
-                GH_Colour colour =
-                  new GH_Colour(c.ToDrawingColor());
-                  
-                return GH_Convert.ToGoo(colour);
+                return GH_Convert.ToGoo(new GH_Colour(c.ToDrawingColor()));
               }
               return GH_Convert.ToGoo(value);
             }
@@ -215,14 +206,11 @@ namespace AntFarmGH
             {
               if (obj is CurveObject c)
               {
-                GH_Curve curve =
-                new GH_Curve(c.CurveGeometry);
-                group.Objects.Add(curve);
+                group.Objects.Add(new GH_Curve(c.CurveGeometry));
               }
               else if (obj is MeshObject m)
               {
-                GH_Mesh mesh =  new GH_Mesh(m.MeshGeometry);
-                group.Objects.Add(mesh);
+                group.Objects.Add(new GH_Mesh(m.MeshGeometry));
 
               }
             }
@@ -294,13 +282,13 @@ namespace AntFarmGH
             }
           case APIPropertyBaseType.DateTime:
             {
-              if (goo is GH_Time d)
-                return d.Value;
+              if (goo is GH_Time t)
+                return t.Value;
 
               else if (goo is GH_String s &&
                 GH_Convert.ToDate(s,
-                out DateTime e, GH_Conversion.Both))
-                return e;
+                out DateTime d, GH_Conversion.Both))
+                return d;
 
               throw new AF_CD_Exception(
                 AF_CD_ExceptionCode.Failed,
@@ -348,7 +336,7 @@ namespace AntFarmGH
       return null;
     }
 
-    internal static Dictionary<Attributes.APIAttribute, object>
+    internal static Dictionary<AntFarm.API.APIAttribute, object>
       GetValues(
       List<IGH_Goo> values,
       List<AF_CD_Attribute> attributes)
@@ -356,9 +344,9 @@ namespace AntFarmGH
       try
       {
         Dictionary<
-        Attributes.APIAttribute, object> result
+        AntFarm.API.APIAttribute, object> result
         = new Dictionary<
-          Attributes.APIAttribute, object>();
+          AntFarm.API.APIAttribute, object>();
         for (int i = 0; i < attributes.Count; i++)
         {
           if (values.Count > i)
@@ -553,15 +541,15 @@ namespace AntFarmGH
     }
 
     internal static void CheckUniqueCategoryInAttributes(
-      List<AF_CD_Attribute> attribtues)
+      List<AF_CD_Attribute> attributes)
     {
       try
       {
         List<AF_CD_Category> categories =
           new List<AF_CD_Category>();
-        List<AntFarm.API.APICategory> categories2 =
+        List<AntFarm.API.APICategory> apiCategories =
           new List<AntFarm.API.APICategory>();
-        foreach (AF_CD_Attribute attribute in attribtues)
+        foreach (AF_CD_Attribute attribute in attributes)
         {
           if (attribute.AttributeType ==
             APIAttributeType.Category)
@@ -569,11 +557,11 @@ namespace AntFarmGH
             if (attribute.Category != null)
               categories.Add(attribute.Category);
             else
-              categories2.Add(attribute.APIAttribute.Category);
+              apiCategories.Add(attribute.APIAttribute.Category);
           }
         }
         GH_Utils.CheckUniqueCategory(categories);
-        GH_Utils.CheckUniqueCategory(categories2);
+        GH_Utils.CheckUniqueCategory(apiCategories);
       }
       catch (AF_CD_Exception)
       {
@@ -673,17 +661,17 @@ namespace AntFarmGH
         foreach (AF_CD_Element element1
           in category1.Elements)
         {
-          List<AF_CD_Element> element2 =
+          List<AF_CD_Element> matchingElements =
             category2.Elements.FindAll(
               e => e.APIElement.Name ==
               element1.APIElement.Name);
-          if (element2.Count > 1)
+          if (matchingElements.Count > 1)
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
               "Element name '" +
               element1.APIElement.Name +
               " more than once in list.");
-          if (element2.Count == 0)
+          if (matchingElements.Count == 0)
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
               "Element name '" +
@@ -691,7 +679,7 @@ namespace AntFarmGH
               " not in list.");
 
           CompareCategoryElements(
-            element1, element2[0]);
+            element1, matchingElements[0]);
         }
       }
       catch (ArgumentNullException e)
@@ -721,17 +709,17 @@ namespace AntFarmGH
         foreach (AntFarm.API.APIElement element1
           in category1.GetElements())
         {
-          List<AntFarm.API.APIElement> element2 =
+          List<AntFarm.API.APIElement> matchingElements =
             category2.GetElements().FindAll(
               e => e.Name ==
               element1.Name);
-          if (element2.Count > 1)
+          if (matchingElements.Count > 1)
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
               "Element name '" +
               element1.Name +
               " more than once in list.");
-          if (element2.Count == 0)
+          if (matchingElements.Count == 0)
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
               "Element name '" +
@@ -739,14 +727,14 @@ namespace AntFarmGH
               " not in list.");
 
           CompareCategoryElements(
-            element1, element2[0]);
+            element1, matchingElements[0]);
         }
       }
       catch (ArgumentNullException e)
       {
         throw new AF_CD_Exception(e);
       }
-      catch (AF_FarmException e)
+      catch (AntFarm.API.APIException e)
       {
         throw new AF_CD_Exception(e);
       }
@@ -808,11 +796,11 @@ namespace AntFarmGH
               "Categories element property count mismatch.");
         foreach (AF_CD_Property property1 in element1.Properties)
         {
-          List<AF_CD_Property> property2 =
+          List<AF_CD_Property> matchingProperties =
             element2.Properties.FindAll(
               p => p.APIProperty.Name ==
               property1.APIProperty.Name);
-          if (property2.Count > 1)
+          if (matchingProperties.Count > 1)
           {
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
@@ -820,7 +808,7 @@ namespace AntFarmGH
               property1.APIProperty.Name +
               " more than once in list.");
           }
-          if (property2.Count == 0)
+          if (matchingProperties.Count == 0)
           {
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
@@ -829,7 +817,7 @@ namespace AntFarmGH
               " not in list.");
           }
           CompareCategoryElementProperties(
-            property1, property2[0]);
+            property1, matchingProperties[0]);
         }
       }
       catch (ArgumentNullException e)
@@ -856,11 +844,11 @@ namespace AntFarmGH
               "Categories element property count mismatch.");
         foreach (AntFarm.API.APIProperty property1 in element1.Properties.Values)
         {
-          List<AntFarm.API.APIProperty> property2 =
+          List<AntFarm.API.APIProperty> matchingProperties =
             element2.Properties.Values.ToList().FindAll(
               p => p.Name ==
               property1.Name);
-          if (property2.Count > 1)
+          if (matchingProperties.Count > 1)
           {
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
@@ -868,7 +856,7 @@ namespace AntFarmGH
               property1.Name +
               " more than once in list.");
           }
-          if (property2.Count == 0)
+          if (matchingProperties.Count == 0)
           {
             throw new AF_CD_Exception(
               AF_CD_ExceptionCode.Failed,
@@ -877,7 +865,7 @@ namespace AntFarmGH
               " not in list.");
           }
           CompareCategoryElementProperties(
-            property1, property2[0]);
+            property1, matchingProperties[0]);
         }
     }
 

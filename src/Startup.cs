@@ -44,10 +44,10 @@ namespace AntFarmGH
 
         private void OnAFAPIColourClick(object sender, EventArgs e)
         {
-            var mColour = Constants.GH_APIColour;
+            var apiColour = Constants.GH_APIColour;
             // Rhino's colour dialog works on Color4f, so the stored ARGB colour is converted
             // before showing it and converted back after.
-            Color4f colour = Color4f.FromArgb(mColour.A, mColour.R, mColour.G, mColour.B);
+            Color4f colour = Color4f.FromArgb(apiColour.A, apiColour.R, apiColour.G, apiColour.B);
             if (Dialogs.ShowColorDialog(ref colour, true))
             {
                 Constants.GH_APIColour.A = colour.AsSystemColor().A;
