@@ -6,7 +6,6 @@ using Grasshopper.Kernel.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AF_CD = AntFarm.API.Types;
 
 namespace AntFarmGH.Components.Datatypes
 {
@@ -134,8 +133,7 @@ namespace AntFarmGH.Components.Datatypes
 
         public override string ToString()
         {
-            string result;
-            result = $"AntFarm Category|DataSetName:{APICategory.Name}";
+            string result = $"AntFarm Category|DataSetName:{APICategory.Name}";
 
             // Example: 0 elements gives "(no Elements)" and 3 gives "(3 Elements)". An instance
             // with null Elements throws here.

@@ -207,9 +207,9 @@ namespace AntFarmGH.Components.Datatypes
                     // so that record gets no row either.
                     bool proceed = false;
                     // Map geometry and add values
-                    if (AntFarmAPI.TryGetRhinoObject(record.ComponentId, out RhinoObject outObject))
+                    if (AntFarmAPI.TryGetRhinoObject(record.ComponentId, out RhinoObject rhinoObject))
                     {
-                        if (GH_Utils.ConvertRhinoObjectToGeometricGoo(outObject, out IGH_GeometricGoo goo))
+                        if (GH_Utils.ConvertRhinoObjectToGeometricGoo(rhinoObject, out IGH_GeometricGoo goo))
                         {
                             if (goo != null)
                             {
@@ -221,9 +221,9 @@ namespace AntFarmGH.Components.Datatypes
                             }
                         }
                     }
-                    else if (AntFarmAPI.TryGetGroup(record.ComponentId, out Rhino.DocObjects.Group outGroup))
+                    else if (AntFarmAPI.TryGetGroup(record.ComponentId, out Rhino.DocObjects.Group rhinoGroup))
                     {
-                        GH_GeometryGroup ghGroup = GH_Utils.ConvertGroupToGHGroup(outGroup);
+                        GH_GeometryGroup ghGroup = GH_Utils.ConvertGroupToGHGroup(rhinoGroup);
                         ghGroup.ReferenceID = record.ComponentId;
                         Geometry.Add(new AF_CD_Geometry(record.ComponentId, ghGroup));
                         proceed = true;
@@ -308,36 +308,36 @@ namespace AntFarmGH.Components.Datatypes
                                     // Covers values that are already Grasshopper goo or elements
                                     // and so are not IConvertible. They are stored as the same
                                     // instance.
-                                    if (val.Value is GH_Boolean g0)
+                                    if (val.Value is GH_Boolean boolean)
                                     {
-                                        vals[i] = g0;
+                                        vals[i] = boolean;
                                     }
-                                    else if (val.Value is APIElement g1)
+                                    else if (val.Value is APIElement element)
                                     {
-                                        if (g1 != null)
+                                        if (element != null)
                                         {
-                                            vals[i] = new AF_CD_Element(g1);
+                                            vals[i] = new AF_CD_Element(element);
                                         }
                                         else
                                         {
                                             vals[i] = null;
                                         }
                                     }
-                                    else if (val.Value is GH_Number g2)
+                                    else if (val.Value is GH_Number number)
                                     {
-                                        vals[i] = g2;
+                                        vals[i] = number;
                                     }
-                                    else if (val.Value is GH_Integer g3)
+                                    else if (val.Value is GH_Integer integer)
                                     {
-                                        vals[i] = g3;
+                                        vals[i] = integer;
                                     }
-                                    else if (val.Value is GH_String g4)
+                                    else if (val.Value is GH_String text)
                                     {
-                                        vals[i] = g4;
+                                        vals[i] = text;
                                     }
-                                    else if (val.Value is GH_Time g5)
+                                    else if (val.Value is GH_Time time)
                                     {
-                                        vals[i] = g5;
+                                        vals[i] = time;
                                     }
                                 }
                             }

@@ -22,7 +22,7 @@ namespace AntFarmGH.Components.Datatypes
             Code = code;
         }
 
-        public AF_CD_Exception(string Message) : base(Message)
+        public AF_CD_Exception(string message) : base(message)
         {
             Code = AF_CD_ExceptionCode.None;
         }

@@ -98,14 +98,14 @@ namespace AntFarmGH.Components.Datatypes
             {
                 // The bake utility is bound to the document of the active canvas, so a canvas has
                 // to be open when this runs.
-                GH_BakeUtility bu = new GH_BakeUtility(Instances.ActiveCanvas.Document);
-                if (bu.BakeObject(Value, att, doc))
+                GH_BakeUtility bakeUtility = new GH_BakeUtility(Instances.ActiveCanvas.Document);
+                if (bakeUtility.BakeObject(Value, att, doc))
                 {
                     // Id only becomes the new object id when exactly one object was baked;
                     // otherwise the old Id is kept.
-                    if (bu.BakedCount == 1)
+                    if (bakeUtility.BakedCount == 1)
                     {
-                        Id = bu.BakedIds[0];
+                        Id = bakeUtility.BakedIds[0];
                         obj_guid= Id;
                         return true;
                     }

@@ -160,10 +160,10 @@ namespace AntFarmGH.Components.Datatypes
         /// </summary>
         public void DrawViewportMeshes(IGH_PreviewArgs args)
         {
-            Rhino.Display.DisplayMaterial ds = args.ShadeMaterial;
+            Rhino.Display.DisplayMaterial material = args.ShadeMaterial;
             if (m_attributes.Selected)
             {
-                ds = args.ShadeMaterial_Selected;
+                material = args.ShadeMaterial_Selected;
             }
             for (int i = 0; i < m_data.FlattenData().Count; i++)
             {
@@ -175,12 +175,12 @@ namespace AntFarmGH.Components.Datatypes
                     var box = data.Value as GH_Box;
                     // A box has no shaded draw of its own, so a new Brep is built from it on every
                     // redraw.
-                    args.Display.DrawBrepShaded(box.Value.ToBrep(), ds);
+                    args.Display.DrawBrepShaded(box.Value.ToBrep(), material);
                 }
                 else if (data.Value is GH_Brep)
                 {
                     var brep = data.Value as GH_Brep;
-                    args.Display.DrawBrepShaded(brep.Value, ds);
+                    args.Display.DrawBrepShaded(brep.Value, material);
                 }
                 else if (data.Value is GH_Surface)
                 {
@@ -189,18 +189,18 @@ namespace AntFarmGH.Components.Datatypes
                     {
                         // face.Brep is the owning brep, so a surface with several faces draws that
                         // whole brep once per face.
-                        args.Display.DrawBrepShaded(face.Brep, ds);
+                        args.Display.DrawBrepShaded(face.Brep, material);
                     }
                 }
                 else if (data.Value is GH_Mesh)
                 {
                     var mesh = data.Value as GH_Mesh;
-                    args.Display.DrawMeshShaded(mesh.Value, ds);
+                    args.Display.DrawMeshShaded(mesh.Value, material);
                 }
                 else if (data.Value is GH_SubD)
                 {
                     var subd = data.Value as GH_SubD;
-                    args.Display.DrawSubDShaded(subd.Value, ds);
+                    args.Display.DrawSubDShaded(subd.Value, material);
                 }
             }
         }

@@ -76,28 +76,28 @@ namespace AntFarmGH.Components.Datatypes
             switch (APIPropertyType.BaseType)
             {
                 case APIPropertyBaseType.Bool:
-                    if (GH_Convert.ToBoolean(value, out bool local_bool, GH_Conversion.Both))
-                        return local_bool;
+                    if (GH_Convert.ToBoolean(value, out bool boolValue, GH_Conversion.Both))
+                        return boolValue;
                     break;
                 case APIPropertyBaseType.Colour:
                     if (value is APIColour)
-                        return (APIColour)value;
+                        return value;
                     break;
                 case APIPropertyBaseType.DateTime:
-                    if (GH_Convert.ToDate(value, out DateTime local_date, GH_Conversion.Both))
-                        return local_date;
+                    if (GH_Convert.ToDate(value, out DateTime dateValue, GH_Conversion.Both))
+                        return dateValue;
                     break;
                 case APIPropertyBaseType.Float:
-                    if (GH_Convert.ToDouble(value, out double local_double, GH_Conversion.Both))
-                        return local_double;
+                    if (GH_Convert.ToDouble(value, out double doubleValue, GH_Conversion.Both))
+                        return doubleValue;
                     break;
                 case APIPropertyBaseType.Int:
-                    if (GH_Convert.ToInt32(value, out int local_int, GH_Conversion.Both))
-                        return local_int;
+                    if (GH_Convert.ToInt32(value, out int intValue, GH_Conversion.Both))
+                        return intValue;
                     break;
                 case APIPropertyBaseType.String:
-                    if (GH_Convert.ToString(value, out string local_string, GH_Conversion.Both))
-                        return local_string;
+                    if (GH_Convert.ToString(value, out string stringValue, GH_Conversion.Both))
+                        return stringValue;
                     break;
             }
             throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Data value of wrong type.");
