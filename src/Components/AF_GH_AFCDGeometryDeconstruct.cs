@@ -3,7 +3,7 @@ using Grasshopper.Kernel.Data;
 using System.Linq;
 using Grasshopper;
 using GH = Grasshopper.Kernel;
-using AHTP = Grasshopper.Kernel.Types;
+using Grasshopper.Kernel.Types;
 
 namespace AntFarmGH.Components
 {
@@ -35,20 +35,20 @@ namespace AntFarmGH.Components
         {
             try
             {
-                GH_Structure<AF_CD_Geometry> aF_CD_Geometry;
+                GH_Structure<AF_CD_Geometry> geometryTree;
                 // No input tree means no output; the component stays silent rather than reporting
                 // an error.
-                if (!DA.GetDataTree(0, out aF_CD_Geometry)) { return; }
-                GH_Structure<AHTP.IGH_GeometricGoo> res = new GH_Structure<AHTP.IGH_GeometricGoo>();
+                if (!DA.GetDataTree(0, out geometryTree)) { return; }
+                GH_Structure<IGH_GeometricGoo> res = new GH_Structure<IGH_GeometricGoo>();
                 // Each branch is copied under its own path, so a value at path {0;2} in the input
                 // lands at {0;2} in the output, in the same order.
-                for (int i = 0; i < aF_CD_Geometry.PathCount; i++)
+                for (int i = 0; i < geometryTree.PathCount; i++)
                 {
-                    GH_Path path = aF_CD_Geometry.get_Path(i);
-                    var goop = aF_CD_Geometry.get_DataList(path);
+                    GH_Path path = geometryTree.get_Path(i);
+                    var geometries = geometryTree.get_DataList(path);
                     // Only the wrapped geometry value is passed on; the AntFarm wrapper itself is
                     // dropped.
-                    res.AppendRange(goop.Select(g => g.Value), path);
+                    res.AppendRange(geometries.Select(g => g.Value), path);
                 }
                 DA.SetDataTree(0, res);
             }

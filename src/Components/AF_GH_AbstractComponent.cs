@@ -21,7 +21,7 @@ namespace AntFarmGH.Components
         /// <summary>
         /// Initializes a new instance of the Component class.
         /// </summary>
-        public AF_GH_AbstractComponent(string arg1, string arg2, string arg3, string arg4, string arg5) : base(arg1, arg2, arg3, arg4, arg5)
+        public AF_GH_AbstractComponent(string name, string nickname, string description, string category, string subCategory) : base(name, nickname, description, category, subCategory)
         { }
 
         /// <summary>
@@ -72,8 +72,8 @@ namespace AntFarmGH.Components
         {
             // AntFarm exception codes are mapped to Grasshopper message levels so the component
             // shows a warning or error to match.
-            var m_level = GH_Utils.ConvertAF_CD_ExceptionCodeToGH_RuntimeMessageLevel(ex.Code);
-            AddRuntimeMessage(m_level, ex.Message);
+            var level = GH_Utils.ConvertAF_CD_ExceptionCodeToGH_RuntimeMessageLevel(ex.Code);
+            AddRuntimeMessage(level, ex.Message);
         }
         /// <summary>
         /// Display a runtime message on the component
@@ -83,8 +83,8 @@ namespace AntFarmGH.Components
         {
             // API exception codes are mapped first to AntFarm codes, then to a Grasshopper level,
             // so every error source goes through one mapping.
-            var m_level = GH_Utils.ConvertAF_CD_ExceptionCodeToGH_RuntimeMessageLevel(GH_Utils.ConvertAPIExceptionCodeToAF_CD_ExceptionCode(ex.Code));
-            AddRuntimeMessage(m_level, ex.Message);
+            var level = GH_Utils.ConvertAF_CD_ExceptionCodeToGH_RuntimeMessageLevel(GH_Utils.ConvertAPIExceptionCodeToAF_CD_ExceptionCode(ex.Code));
+            AddRuntimeMessage(level, ex.Message);
         }
         /// <summary>
         /// Display a runtime message on the component.

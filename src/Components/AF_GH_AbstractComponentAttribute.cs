@@ -12,7 +12,7 @@ namespace AntFarmGH.Components
         /// <summary>
         /// Initializes a new instance of the Component class.
         /// </summary>
-        public AF_GH_AbstractComponentAttribute(string arg1, string arg2, string arg3, string arg4, string arg5) : base(arg1, arg2, arg3, arg4, arg5)
+        public AF_GH_AbstractComponentAttribute(string name, string nickname, string description, string category, string subCategory) : base(name, nickname, description, category, subCategory)
         {
             CurrentUsedAttributes = new List<AF_CD_Attribute>();
             // Subscribing here ties clean-up to every expiry of this component's solution for its

@@ -14,7 +14,7 @@ namespace AntFarmGH.Components
         /// <summary>
         /// Initializes a new instance of the Component class.
         /// </summary>
-        public AF_GH_AbstractComponentCategory(string arg1, string arg2, string arg3, string arg4, string arg5) : base(arg1, arg2, arg3, arg4, arg5)
+        public AF_GH_AbstractComponentCategory(string name, string nickname, string description, string category, string subCategory) : base(name, nickname, description, category, subCategory)
         {
             CurrentUsedCategories = new GH_Structure<AF_CD_Category>();
             // Each expiry deletes the categories this component created, so a stale result does

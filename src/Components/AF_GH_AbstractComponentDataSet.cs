@@ -13,7 +13,7 @@ namespace AntFarmGH.Components
         /// <summary>
         /// Initializes a new instance of the Component class.
         /// </summary>
-        public AF_GH_AbstractComponentDataSet(string arg1, string arg2, string arg3, string arg4, string arg5) : base(arg1, arg2, arg3, arg4, arg5)
+        public AF_GH_AbstractComponentDataSet(string name, string nickname, string description, string category, string subCategory) : base(name, nickname, description, category, subCategory)
         {
             CurrentUsedDataSets = new List<AF_CD_DataSet>();
             // Each expiry deletes the datasets this component created, so a stale result does not

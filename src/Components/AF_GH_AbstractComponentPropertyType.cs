@@ -12,11 +12,11 @@ namespace AntFarmGH.Components
     {
         internal GH_Structure<AF_CD_PropertyType> CurrentUsedPropertyTypes;
         public AF_GH_AbstractComponentPropertyType(
-            string arg1, 
-            string arg2,
-            string arg3, 
-            string arg4, 
-            string arg5) : base(arg1, arg2, arg3, arg4, arg5)
+            string name, 
+            string nickname,
+            string description, 
+            string category, 
+            string subCategory) : base(name, nickname, description, category, subCategory)
         {
             CurrentUsedPropertyTypes = new GH_Structure<AF_CD_PropertyType>();
             // Hooked in the constructor so every expiry of the solution triggers cleanup, not only
@@ -34,9 +34,9 @@ namespace AntFarmGH.Components
             {
                 this.CleanPropertyTypes();
             }
-            catch (AF_CD_Exception a)
+            catch (AF_CD_Exception ex)
             {
-                DisplayRunTimeMessage(a);
+                DisplayRunTimeMessage(ex);
             }
         }
         /// <summary>

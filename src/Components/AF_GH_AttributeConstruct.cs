@@ -4,8 +4,8 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
+using AntFarm.API.Types;
 using AF = AntFarm.API;
-using AGH = AntFarm.API.Types;
 using GH = Grasshopper.Kernel;
 using R = Rhino.Geometry;
 
@@ -124,22 +124,22 @@ namespace AntFarmGH.Components
                         {
                             // An incoming attribute only supplies its name; its old type is
                             // replaced by the type input.
-                            AF_CD_Attribute aF_CD_Attribute = listName[j] as AF_CD_Attribute;
+                            AF_CD_Attribute inputAttribute = listName[j] as AF_CD_Attribute;
                             if (listType[j] is AF_CD_AttributeType)
                             {
-                                atter = GetAttribute(aF_CD_Attribute.Name, listType[j] as AF_CD_AttributeType);
+                                atter = GetAttribute(inputAttribute.Name, listType[j] as AF_CD_AttributeType);
                             }
                             else
                             if (listType[j] is GH_String)
                             {
-                                atter = GetAttribute(aF_CD_Attribute.Name, (listType[j] as GH_String).Value);
+                                atter = GetAttribute(inputAttribute.Name, (listType[j] as GH_String).Value);
                             }
                             else
                             if (listType[j] is AF_CD_Category)
                             {
                                 AF_CD_Category cat = listType[j] as AF_CD_Category;
                                 allCat.Add(cat);
-                                atter = GetAttribute(aF_CD_Attribute.Name, cat);
+                                atter = GetAttribute(inputAttribute.Name, cat);
                             }
                             else
                             {
@@ -181,7 +181,7 @@ namespace AntFarmGH.Components
             string name,
             AF_CD_Attribute attribute)
         {
-            AF_CD_Attribute aF_CD_Attribute;
+            AF_CD_Attribute result;
             try
             {
                 // An empty name yields null instead of an attribute, leaving a null item in the
@@ -190,8 +190,8 @@ namespace AntFarmGH.Components
                 {
                     if (CurrentUsedAttributes.Any(p => p.Name == name))
                     {
-                        aF_CD_Attribute = CurrentUsedAttributes.Find(p => p.Name == name);
-                        aF_CD_Attribute.ChangeAtterType(attribute);
+                        result = CurrentUsedAttributes.Find(p => p.Name == name);
+                        result.ChangeAtterType(attribute);
                     }
                     else
                     {
@@ -200,24 +200,24 @@ namespace AntFarmGH.Components
                             // Category and geometric attributes are rebuilt from the incoming
                             // attribute's data; other types are created anew through the API with
                             // only the name and type.
-                            case AGH.APIAttributeType.Category:
+                            case APIAttributeType.Category:
                                 {
-                                    aF_CD_Attribute =
+                                    result =
                                         new AF_CD_Attribute(
                                             name,
                                             new AF_CD_Category(attribute.APIAttribute.Category)
                                             );
                                     break;
                                 }
-                            case AGH.APIAttributeType.Geometric:
+                            case APIAttributeType.Geometric:
                                 {
-                                    aF_CD_Attribute = 
+                                    result = 
                                         new AF_CD_Attribute(name, attribute.GeometricAttribute);
                                     break;
                                 }
                             default:
                                 {
-                                    aF_CD_Attribute = new AF_CD_Attribute(
+                                    result = new AF_CD_Attribute(
                                     AF.AntFarmAPI.AttributeNew(
                                         Constants.GetKey(),
                                         name,
@@ -225,9 +225,9 @@ namespace AntFarmGH.Components
                                     break;
                                 }
                         }
-                        CurrentUsedAttributes.Add(aF_CD_Attribute);
+                        CurrentUsedAttributes.Add(result);
                     }
-                    return aF_CD_Attribute;
+                    return result;
                 }
                 else
                 {
@@ -255,17 +255,17 @@ namespace AntFarmGH.Components
         /// </summary>
         private AF_CD_Attribute GetAttribute(string atterName, string atterType)
         {
-            if (Enum.TryParse(atterType, true, out AF.Types.APIAttributeType atterTypeEnum))
+            if (Enum.TryParse(atterType, true, out APIAttributeType atterTypeEnum))
             {
                 switch (atterTypeEnum)
                 {
-                    case AF.Types.APIAttributeType.Category:
+                    case APIAttributeType.Category:
                         {
                             throw new AF_CD_Exception(
                                         AF_CD_ExceptionCode.Failed,
                                         "Attributes of type category can not be associated via string input.");
                         }
-                    case AF.Types.APIAttributeType.Geometric:
+                    case APIAttributeType.Geometric:
                         {
                             throw new AF_CD_Exception(
                                         AF_CD_ExceptionCode.Failed,
@@ -273,10 +273,10 @@ namespace AntFarmGH.Components
                         }
                     default:
                         {
-                            AF_CD_Attribute aF_CD_Attribute =
+                            return MakeAttribute(
+                                atterName,
                                 new AF_CD_Attribute(
-                                    AF.AntFarmAPI.AttributeNew(Constants.GetKey(), atterName, atterTypeEnum));
-                            return MakeAttribute(atterName, aF_CD_Attribute);
+                                    AF.AntFarmAPI.AttributeNew(Constants.GetKey(), atterName, atterTypeEnum)));
                         }
                 }
             }
@@ -298,13 +298,13 @@ namespace AntFarmGH.Components
             AF_CD_Attribute attribute;
             switch (attributeType.AttributeType)
             {
-                case AGH.APIAttributeType.Category:
+                case APIAttributeType.Category:
                     {
                         attribute = new AF_CD_Attribute(
                             AF.AntFarmAPI.AttributeNew(Constants.GetKey(), atterName, attributeType.Category.APICategory));
                         break;
                     }
-                case AGH.APIAttributeType.Geometric:
+                case APIAttributeType.Geometric:
                     {
                         attribute = 
                             new AF_CD_Attribute(atterName, attributeType.GeometricAttributeType);
@@ -324,8 +324,7 @@ namespace AntFarmGH.Components
         /// </summary>
         private AF_CD_Attribute GetAttribute(string atterName, AF_CD_Category category)
         {
-            AF_CD_Attribute aF_CD_Attribute = new AF_CD_Attribute(atterName, category);
-            return MakeAttribute(atterName, aF_CD_Attribute);
+            return MakeAttribute(atterName, new AF_CD_Attribute(atterName, category));
         }
         public override GH.GH_Exposure Exposure => GH.GH_Exposure.secondary;
     }

@@ -1,7 +1,7 @@
 using AntFarmGH.Components.Datatypes;
 using Grasshopper;
 using Grasshopper.Kernel.Data;
-using AGH = AntFarm.API.Types;
+using AntFarm.API.Types;
 using GH = Grasshopper.Kernel;
 
 namespace AntFarmGH.Components
@@ -50,27 +50,27 @@ namespace AntFarmGH.Components
             {
                 DataTree<string> nameTree = new();
                 DataTree<AF_CD_AttributeType> typeTree = new();
-                GH_Structure<AF_CD_Attribute> aF_CD_Attribute;
+                GH_Structure<AF_CD_Attribute> attributeTree;
                 // No input tree means the component returns without setting outputs.
-                if (!DA.GetDataTree(0, out aF_CD_Attribute)) { return; }
-                for (int i = 0; i < aF_CD_Attribute.PathCount; i++)
+                if (!DA.GetDataTree(0, out attributeTree)) { return; }
+                for (int i = 0; i < attributeTree.PathCount; i++)
                 {
-                    GH_Path path = aF_CD_Attribute.get_Path(i);
+                    GH_Path path = attributeTree.get_Path(i);
                     List<string> listName = new();
                     List<AF_CD_AttributeType> listType = new();
-                    foreach (var item in aF_CD_Attribute.get_DataList(path))
+                    foreach (var item in attributeTree.get_DataList(path))
                     {
                         listName.Add(item.Name);
                         // The type output must carry the extra data for category and geometric
                         // attributes; plain types need only the enum value.
                         switch (item.AttributeType)
                         {
-                            case AGH.APIAttributeType.Category:
+                            case APIAttributeType.Category:
                                 {
                                     listType.Add(new AF_CD_AttributeType(item.Category));
                                     break;
                                 }
-                            case AGH.APIAttributeType.Geometric:
+                            case APIAttributeType.Geometric:
                                 {
                                     listType.Add(new AF_CD_AttributeType(item.GeometricAttribute));
                                     break;

@@ -158,13 +158,13 @@ namespace AntFarmGH.Components
         {
           // Geometric is built from GeoType, which carries the sub-type; every other kind is built
           // from AtterType alone.
-          var tree = AtterType switch
+          var attributeType = AtterType switch
           {
             APIAttributeType.Geometric => new AF_CD_AttributeType(GeoType),
             _ => new AF_CD_AttributeType(AtterType)
           };
 
-          iteratorTree.Add(tree);
+          iteratorTree.Add(attributeType);
 
           if (!DA.SetDataTree(0, iteratorTree))
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Error while writing output.");
@@ -206,9 +206,9 @@ namespace AntFarmGH.Components
                 // A category input makes a Category type carrying that category.
                 tempData.Add(new AF_CD_AttributeType(category));
               }
-              else if (obj is AF_CD_AttributeType attribute)
+              else if (obj is AF_CD_AttributeType attributeType)
               {
-                tempData.Add(attribute);
+                tempData.Add(attributeType);
               }
             }
 

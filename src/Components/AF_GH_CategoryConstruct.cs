@@ -127,27 +127,27 @@ namespace AntFarmGH.Components
           var path = iCategory.Paths[i];
 
           var categoryObjects = iCategory.get_DataList(path);
-          List<GH_Colour> temp = new List<GH_Colour>();
+          List<GH_Colour> branchColours = new List<GH_Colour>();
 
           // A colour is taken from the same path, or else by branch index when both trees have
           // matching branch and item counts.
           if (iColours.PathExists(path))
-            temp = iColours.get_DataList(path);
+            branchColours = iColours.get_DataList(path);
           else if (iCategory.PathCount == iColours.PathCount &&
                    iCategory.DataCount == iColours.DataCount)
           {
             var colourPath = iColours.Paths[i];
-            temp = iColours.get_DataList(colourPath);
+            branchColours = iColours.get_DataList(colourPath);
           }
 
-          List<AF_CD_Category> tmpCats = new List<AF_CD_Category>();
+          List<AF_CD_Category> branchCategories = new List<AF_CD_Category>();
           for (var j = 0; j < categoryObjects.Count; j++)
           {
-            AF_CD_Category _cat;
+            AF_CD_Category cat;
             GH_Colour colForCat = null;
             // Colours map to categories by item index; an item with no colour falls back below.
-            if (temp.ElementAtOrDefault(j) is { })
-              colForCat = temp[j];
+            if (branchColours.ElementAtOrDefault(j) is { })
+              colForCat = branchColours[j];
 
             if (categoryObjects[j] is GH_String str)
             {
@@ -156,24 +156,24 @@ namespace AntFarmGH.Components
               // given.
               if (AntFarmAPI.CategoryGetNames(Constants.GetKey(), true).Contains(str.Value))
               {
-                _cat = AF_GH_Context.CategoryCopy(str.Value, this);
+                cat = AF_GH_Context.CategoryCopy(str.Value, this);
 
                 if (colForCat == null)
-                  colForCat = _cat.Colour;
+                  colForCat = cat.Colour;
               }
               else
               {
                 if (colForCat == null)
                   colForCat = new GH_Colour(Color.Transparent);
-                _cat = AF_GH_Context.CategoryCreate(str.Value, colForCat, this);
+                cat = AF_GH_Context.CategoryCreate(str.Value, colForCat, this);
               }
             }
             else if (categoryObjects[j] is AF_CD_Category category)
             {
-              _cat = AF_GH_Context.CategoryCopy(category.APICategory.Name, this);
+              cat = AF_GH_Context.CategoryCopy(category.APICategory.Name, this);
 
               if (colForCat == null)
-                colForCat = _cat.Colour;
+                colForCat = cat.Colour;
             }
             else
             {
@@ -184,13 +184,13 @@ namespace AntFarmGH.Components
 
             // iCategory.DataCount is the total over all branches, not per branch. GetElements uses
             // it to pick how elements map to categories.
-            _cat.Update(this.GetElements(path, iCategory.DataCount, j, iElements), colForCat);
+            cat.Update(this.GetElements(path, iCategory.DataCount, j, iElements), colForCat);
 
-            tmpCats.Add(_cat);
+            branchCategories.Add(cat);
           }
 
           // Appends to the inherited collection that the whole tree is output from.
-          this.CurrentUsedCategories.AppendRange(tmpCats, path);
+          this.CurrentUsedCategories.AppendRange(branchCategories, path);
         }
 
         DA.SetDataTree(0, this.CurrentUsedCategories);

@@ -80,7 +80,7 @@ namespace AntFarmGH.Components
 
                 //Strucuture to store Data
                 GH_Structure<AF_CD_Element> elementOutStructure = new GH_Structure<AF_CD_Element>();
-                GH_Structure<GH_String> individualCategoryPickerOutStructure = new GH_Structure<GH_String>();
+                GH_Structure<GH_String> nameOutStructure = new GH_Structure<GH_String>();
                 GH_Structure<GH_Colour> colourOutStructure = new GH_Structure<GH_Colour>();
 
                 //Go through every DataTree Branch gathered at input
@@ -154,7 +154,7 @@ namespace AntFarmGH.Components
                     CurrentUsedCategories.AppendRange(cs, currentPath); 
                     // Names and colours are appended in the same order as the categories, so index
                     // k in a branch refers to the same category in outputs 0, 1 and 3.
-                    individualCategoryPickerOutStructure.AppendRange(catName, currentPath);
+                    nameOutStructure.AppendRange(catName, currentPath);
                     colourOutStructure.AppendRange(catCol, currentPath);
                 }
                 // Collapses the extra path depth that all branches share. The name and colour
@@ -163,7 +163,7 @@ namespace AntFarmGH.Components
                 elementOutStructure.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
                 //set output tree
                 DA.SetDataTree(0, CurrentUsedCategories);
-                DA.SetDataTree(1, individualCategoryPickerOutStructure);
+                DA.SetDataTree(1, nameOutStructure);
                 DA.SetDataTree(2, elementOutStructure);
                 DA.SetDataTree(3, colourOutStructure);
             }

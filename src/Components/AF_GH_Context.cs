@@ -45,7 +45,7 @@ namespace AntFarmGH.Components
                 {
                     try
                     {
-                        APISchema OnIdleSchema = AntFarmAPI.SchemaNew(Constants.GetKey());
+                        APISchema schema = AntFarmAPI.SchemaNew(Constants.GetKey());
 
                         foreach (AF_CD_DataSet dataSet in BakeDataSets.Values) 
                         {
@@ -53,42 +53,42 @@ namespace AntFarmGH.Components
                             // uses the document and attributes captured from the component in
                             // DataSetCommit.
                             dataSet.Bake(dataSet.BakeDocument, dataSet.BakeAttributes);
-                            OnIdleSchema.DataSetAdd(dataSet.APIDataSet);
+                            schema.DataSetAdd(dataSet.APIDataSet);
 
-                            IEnumerable<AF_CD_Attribute> quarried = 
+                            IEnumerable<AF_CD_Attribute> categoryAttributes = 
                                 from a in dataSet.Attributes
                                 where a.AttributeType == APIAttributeType.Category
                                 select a;
 
-                            // Only quarry attributes carry a category. That category, and every
+                            // Only category attributes carry a category. That category, and every
                             // property type used by its elements, must go into the same schema so
                             // the commit includes everything the data set depends on.
-                            foreach (AF_CD_Attribute att in quarried)
+                            foreach (AF_CD_Attribute att in categoryAttributes)
                             {
                                 if (att.APIAttribute.Category is not null)
                                 {
-                                    OnIdleSchema.CategoryAdd(att.APIAttribute.Category);
+                                    schema.CategoryAdd(att.APIAttribute.Category);
 
                                     var propertyTypes = from el in att.APIAttribute.Category.GetElements() from p in el.Properties select p.Value.PropertyType;
                                     
-                                    foreach (APIPropertyType p in propertyTypes) { OnIdleSchema.PropertyTypesAdd(p); }
+                                    foreach (APIPropertyType p in propertyTypes) { schema.PropertyTypesAdd(p); }
                                 }
                             }
                         }
 
                         foreach (AF_CD_PropertyType p in BakePropertyTypes.Values)
                         {
-                            OnIdleSchema.PropertyTypesAdd(p.APIPropertyType);
+                            schema.PropertyTypesAdd(p.APIPropertyType);
                         }
 
                         foreach (AF_CD_Category c in BakeCategories.Values)
                         {
-                            OnIdleSchema.CategoryAdd(c.APICategory);
+                            schema.CategoryAdd(c.APICategory);
                             // A category is committed together with the property types of all its
                             // elements. If the same property type appears in several elements, it
                             // is passed to PropertyTypesAdd once for each element.
                             var propertyTypes = from el in c.APICategory.GetElements() from p in el.Properties select p.Value.PropertyType;
-                            foreach (APIPropertyType p in propertyTypes) { OnIdleSchema.PropertyTypesAdd(p); }
+                            foreach (APIPropertyType p in propertyTypes) { schema.PropertyTypesAdd(p); }
                         }
 
                         // All queued data sets, categories and property types go through this
@@ -96,7 +96,7 @@ namespace AntFarmGH.Components
                         // APIException. On failure, every component whose item was queued shows
                         // the error and the queues are emptied, so the failed commit (and its bake)
                         // is not repeated on the next idle tick.
-                        OnIdleSchema.Commit(true);
+                        schema.Commit(true);
 
                         FlushForCommit();
 

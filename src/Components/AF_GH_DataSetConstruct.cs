@@ -166,8 +166,7 @@ namespace AntFarmGH.Components
                         AFGeometry = AFTreeGeo.get_DataList(p);
                     }
 
-                    var AFRecords = new Dictionary<Guid, APIRecord>();
-                    var AFValues = GetRecordPairs(AFAttributes, AFGeometry, AFTreeVal, path, out AFRecords);
+                    var AFValues = GetRecordPairs(AFAttributes, AFGeometry, AFTreeVal, path, out var AFRecords);
                     AFDataSet.Update(AFAttributes, AFGeometry, AFValues, AFRecords);
 
                     // CurrentUsedDataSets is not cleared at the start of this method.

@@ -49,16 +49,16 @@ namespace AntFarmGH.Components
                 // Check for error.
                 if (!DA.GetDataTree(0, out elements)) return;
 
-                GH_Structure<AF_CD_Property> ps;
-                DA.GetDataTree(1, out ps);
+                GH_Structure<AF_CD_Property> properties;
+                DA.GetDataTree(1, out properties);
 
-                GH_Structure<GH_Colour> cs;
-                DA.GetDataTree(2, out cs);
+                GH_Structure<GH_Colour> colours;
+                DA.GetDataTree(2, out colours);
 
                 // Names must be unique within each branch, and property types unique across all
                 // inputs, before anything is built.
                 GH_Utils.CheckUniqueNameByBranch(elements, "Element");
-                GH_Utils.CheckForUniquePropertyType(ps.FlattenData().Select(p => p.PropertyType).ToList());
+                GH_Utils.CheckForUniquePropertyType(properties.FlattenData().Select(p => p.PropertyType).ToList());
 
                 GH_Structure<AF_CD_Element> result = new GH_Structure<AF_CD_Element>();
 
@@ -74,15 +74,13 @@ namespace AntFarmGH.Components
 
                     // Colours match by identical path first; failing that, by position when both
                     // trees have identical branch and item counts.
-                    if (cs.PathExists(p))
+                    if (colours.PathExists(p))
                     {
-                        cList = cs.get_Branch(p) as List<GH_Colour>;
+                        cList = colours.get_Branch(p) as List<GH_Colour>;
                     }
-                    else if (elements.PathCount == cs.PathCount && elements.DataCount == cs.DataCount)
+                    else if (elements.PathCount == colours.PathCount && elements.DataCount == colours.DataCount)
                     {
-                        GH_Path cp = cs.Paths[i];
-
-                        cList = cs.get_Branch(cp) as List<GH_Colour>;
+                        cList = colours.get_Branch(colours.Paths[i]) as List<GH_Colour>;
                     }
 
                     List<AF_CD_Element> eList = new List<AF_CD_Element>();
@@ -130,7 +128,7 @@ namespace AntFarmGH.Components
 
                         // Total element count, not branch size, decides how properties are
                         // matched.
-                        eList.Add(new AF_CD_Element(name, GetProperties(p, elements.DataCount, t, ps), col));
+                        eList.Add(new AF_CD_Element(name, GetProperties(p, elements.DataCount, t, properties), col));
                     }
 
                     result.AppendRange(eList, p);
@@ -191,8 +189,7 @@ namespace AntFarmGH.Components
                     if (properties.PathCount != 1)
                     {
                         // more branches with properties
-                        AF_CD_Exception ex = new AF_CD_Exception(AF_CD_ExceptionCode.Warning, "Data count mismatch - please revise intuts.");
-                        DisplayRunTimeMessage(ex);
+                        DisplayRunTimeMessage(new AF_CD_Exception(AF_CD_ExceptionCode.Warning, "Data count mismatch - please revise intuts."));
                     }
 
                     GH_Utils.CheckUniqueName(properties.get_Branch(0) as List<AF_CD_Property>);

@@ -31,7 +31,7 @@ public class AF_GH_ElementDeconstruct : AF_GH_AbstractComponentAttribute
   {
     try
     {
-      if (!DA.GetDataTree(0, out GH_Structure<AF_CD_Element> goos)) return;
+      if (!DA.GetDataTree(0, out GH_Structure<AF_CD_Element> elementTree)) return;
 
       var names = new GH_Structure<GH_String>();
       var properties = new GH_Structure<AF_CD_Property>();
@@ -39,13 +39,13 @@ public class AF_GH_ElementDeconstruct : AF_GH_AbstractComponentAttribute
 
       // Each input branch is handled separately so the name and colour outputs keep the same paths
       // as the incoming elements.
-      for (int i = 0; i < goos.PathCount; i++)
+      for (int i = 0; i < elementTree.PathCount; i++)
       {
-        GH_Path path = goos.Paths[i];
-        var elements = goos.get_DataList(path);
+        GH_Path path = elementTree.Paths[i];
+        var elements = elementTree.get_DataList(path);
 
-        var DataSetName = new List<GH_String>();
-        var colour = new List<GH_Colour>();
+        var branchNames = new List<GH_String>();
+        var branchColours = new List<GH_Colour>();
 
         for (int j = 0; j < elements.Count; j++)
         {
@@ -53,20 +53,20 @@ public class AF_GH_ElementDeconstruct : AF_GH_AbstractComponentAttribute
           // Null entries are skipped, so a branch of names or colours can be shorter than its
           // input branch and indices may no longer line up with it.
           if (element == null) continue;
-          DataSetName.Add(new GH_String(element.APIElement.Name));
+          branchNames.Add(new GH_String(element.APIElement.Name));
           // Each element's properties go to their own sub-branch, e.g. element 2 on {0} lands at
           // {0;2}, so a property list stays tied to its element.
           properties.AppendRange(element.Properties, path.AppendElement(j));
-          colour.Add(new GH_Colour(element.Colour));
+          branchColours.Add(new GH_Colour(element.Colour));
 
         }
-        names.AppendRange(DataSetName, path);
+        names.AppendRange(branchNames, path);
 
-        colours.AppendRange(colour, path);
+        colours.AppendRange(branchColours, path);
       }
 
       // The input tree is passed through unchanged, nulls included.
-      DA.SetDataTree(0, goos);
+      DA.SetDataTree(0, elementTree);
       DA.SetDataTree(1, names);
       DA.SetDataTree(2, properties);
       DA.SetDataTree(3, colours);

@@ -32,21 +32,21 @@ public class AF_GH_PropertyConstruct : AF_GH_AbstractComponent
   {
     try
     {
-      if (!DA.GetDataTree(0, out GH_Structure<IGH_Goo> goos)) return;
+      if (!DA.GetDataTree(0, out GH_Structure<IGH_Goo> nameTree)) return;
       if (!DA.GetDataTree(1, out GH_Structure<AF_CD_PropertyType> propertyTypes)) return;
       DA.GetDataTree(2, out GH_Structure<IGH_Goo> propertyValues);
 
       // Names must be unique within each branch, and property types must be unique across the
       // flattened tree; otherwise this throws before anything is built.
-      GH_Utils.CheckUniqueNameByBranch(goos, "Property");
+      GH_Utils.CheckUniqueNameByBranch(nameTree, "Property");
       GH_Utils.CheckForUniquePropertyType(propertyTypes.FlattenData());
 
       var properties = new GH_Structure<AF_CD_Property>();
 
-      for (int i = 0; i < goos.PathCount; i++)
+      for (int i = 0; i < nameTree.PathCount; i++)
       {
-        GH_Path path = goos.get_Path(i);
-        var names = goos.get_DataList(path);
+        GH_Path path = nameTree.get_Path(i);
+        var names = nameTree.get_DataList(path);
 
         List<AF_CD_PropertyType> types;
 
@@ -57,7 +57,7 @@ public class AF_GH_PropertyConstruct : AF_GH_AbstractComponent
         {
           types = propertyTypes.get_DataList(path);
         }
-        else if (propertyTypes.PathCount == goos.PathCount)
+        else if (propertyTypes.PathCount == nameTree.PathCount)
         {
           // Matching by index means the type tree can have different path names, as long as it has
           // the same number of branches.
@@ -77,34 +77,34 @@ public class AF_GH_PropertyConstruct : AF_GH_AbstractComponent
         }
 
 
-        var _properties = new List<AF_CD_Property>();
+        var branchProperties = new List<AF_CD_Property>();
 
         // types[j] assumes the matched type branch has at least as many items as the name branch;
         // a shorter one throws an index error, and that is not caught here.
         for (int j = 0; j < names.Count; j++)
         {
-          AF_CD_Property _property;
+          AF_CD_Property newProperty;
           // A plain text name and an existing property both become a new property; from an
           // existing property only the name is kept, and its type and value are replaced.
           if (names[j] is GH_String str)
           {
             object value = GetValue(path, i, j, types[j], propertyValues);
-            _property = new AF_CD_Property(str.Value, types[j], value);
+            newProperty = new AF_CD_Property(str.Value, types[j], value);
           }
           else if (names[j] is AF_CD_Property property)
           {
             object value = GetValue(path, i, j, types[j], propertyValues);
-            _property = new AF_CD_Property(property.APIProperty.Name, types[j], value);
+            newProperty = new AF_CD_Property(property.APIProperty.Name, types[j], value);
           }
           else
           {
             throw new AF_CD_Exception(AF_CD_ExceptionCode.Failed, "Input 'Property Type' of wrong type or data count mismatch.");
           }
 
-          _properties.Add(_property);
+          branchProperties.Add(newProperty);
         }
 
-        properties.AppendRange(_properties, path);
+        properties.AppendRange(branchProperties, path);
       }
 
       DA.SetDataTree(0, properties);
@@ -120,20 +120,20 @@ public class AF_GH_PropertyConstruct : AF_GH_AbstractComponent
   /// Returns null when the tree is empty or neither path exists. The value is converted to the base
   /// type of the property type.
   /// </summary>
-  private static object GetValue(GH_Path path, int pathIndex, int index, AF_CD_PropertyType propertyType, GH_Structure<IGH_Goo> goos)
+  private static object GetValue(GH_Path path, int pathIndex, int index, AF_CD_PropertyType propertyType, GH_Structure<IGH_Goo> valueTree)
   {
-    if (!goos.IsEmpty)
+    if (!valueTree.IsEmpty)
     {
-      if (goos.PathExists(path))
+      if (valueTree.PathExists(path))
       {
-        var values = goos.get_DataList(path);
+        var values = valueTree.get_DataList(path);
         return GH_Utils.IGH_GooToObject(propertyType.PropertyBaseType.BaseType, values[index]);
       }
       // This looks up the path at pathIndex in the value tree itself, when the value tree has
       // that many branches.
-      if (pathIndex < goos.PathCount && goos.PathExists(goos.get_Path(pathIndex)))
+      if (pathIndex < valueTree.PathCount && valueTree.PathExists(valueTree.get_Path(pathIndex)))
       {
-        var values = goos.get_DataList(goos.get_Path(pathIndex));
+        var values = valueTree.get_DataList(valueTree.get_Path(pathIndex));
         return GH_Utils.IGH_GooToObject(propertyType.PropertyBaseType.BaseType, values[index]);
       }
     }

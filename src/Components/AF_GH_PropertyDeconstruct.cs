@@ -31,7 +31,7 @@ public class AF_GH_PropertyDeconstruct : AF_GH_AbstractComponent
   protected override void SolveInstance(IGH_DataAccess DA)
   {
     // This check comes before the try, so a failed read just returns with no message.
-    if (!DA.GetDataTree(0, out GH_Structure<AF_CD_Property> goos)) return;
+    if (!DA.GetDataTree(0, out GH_Structure<AF_CD_Property> propertyTree)) return;
 
     try
     {
@@ -41,17 +41,17 @@ public class AF_GH_PropertyDeconstruct : AF_GH_AbstractComponent
 
       // All outputs keep the input paths, so the n-th name, type and value always belong to the
       // n-th property of the same branch.
-      for (int i = 0; i < goos.PathCount; i++)
+      for (int i = 0; i < propertyTree.PathCount; i++)
       {
-        GH_Path path = goos.Paths[i];
+        GH_Path path = propertyTree.Paths[i];
         // A null property in a branch makes these selectors throw; the catch below reports it, and
         // no outputs are set.
-        names.AppendRange(goos.get_DataList(path).Select(p => new GH_String(p.APIProperty.Name)), path);
-        propertyTypes.AppendRange(goos.get_DataList(path).Select(p => new AF_CD_PropertyType(p.APIProperty.PropertyType)), path);
-        propertyValues.AppendRange(goos.get_DataList(path).Select(p => p.Value), path);
+        names.AppendRange(propertyTree.get_DataList(path).Select(p => new GH_String(p.APIProperty.Name)), path);
+        propertyTypes.AppendRange(propertyTree.get_DataList(path).Select(p => new AF_CD_PropertyType(p.APIProperty.PropertyType)), path);
+        propertyValues.AppendRange(propertyTree.get_DataList(path).Select(p => p.Value), path);
 
       }
-      DA.SetDataTree(0, goos);
+      DA.SetDataTree(0, propertyTree);
       DA.SetDataTree(1, names);
       DA.SetDataTree(2, propertyTypes);
       DA.SetDataTree(3, propertyValues);

@@ -149,29 +149,29 @@ namespace AntFarmGH.Components
             {
                 if (IsMenuSelect)
                 {
-                    if (DA.GetDataTree(0, out GH_Structure<IGH_Goo> structure1))
+                    if (DA.GetDataTree(0, out GH_Structure<IGH_Goo> nameTree))
                     {
                         // Check Structure Validity
-                        GH_Utils.CheckUniqueNameByBranch(structure1, "Property Type");
+                        GH_Utils.CheckUniqueNameByBranch(nameTree, "Property Type");
 
-                        for (int i = 0; i < structure1.PathCount; i++)
+                        for (int i = 0; i < nameTree.PathCount; i++)
                         {
-                            GH_Path path = structure1.get_Path(i);
-                            List<IGH_Goo> goos = structure1.get_DataList(path);
+                            GH_Path path = nameTree.get_Path(i);
+                            List<IGH_Goo> names = nameTree.get_DataList(path);
                             List<AF_CD_PropertyType> list = new List<AF_CD_PropertyType>();
 
-                            foreach (IGH_Goo goo in goos)
+                            foreach (IGH_Goo goo in names)
                             {
                                 AF_CD_PropertyType propertyType;
-                                if (goo is GH_String gH_String)
+                                if (goo is GH_String nameString)
                                 {
-                                    if (AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), true).Contains(gH_String.Value))
+                                    if (AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), true).Contains(nameString.Value))
                                     {
-                                        propertyType = AF_GH_Context.PropertyTypeCopy(gH_String.Value, this);
+                                        propertyType = AF_GH_Context.PropertyTypeCopy(nameString.Value, this);
                                     }
                                     else
                                     {
-                                        propertyType = AF_GH_Context.PropertyTypeCreate(gH_String.Value, PropertyBaseType, this);
+                                        propertyType = AF_GH_Context.PropertyTypeCreate(nameString.Value, PropertyBaseType, this);
                                     }
                                 }
                                 else if (goo is AF_CD_PropertyType type)
@@ -195,29 +195,29 @@ namespace AntFarmGH.Components
                 }
                 else
                 {
-                    if (!DA.GetDataTree(0, out GH_Structure<IGH_Goo> structure1))
+                    if (!DA.GetDataTree(0, out GH_Structure<IGH_Goo> nameTree))
                     {
                         return;
                     }
-                    DA.GetDataTree(1, out GH_Structure<IGH_Goo> structure2);
+                    DA.GetDataTree(1, out GH_Structure<IGH_Goo> baseTypeTree);
 
                     // Check Structure Validity
-                    GH_Utils.CheckUniqueNameByBranch(structure1, "Property Type");
+                    GH_Utils.CheckUniqueNameByBranch(nameTree, "Property Type");
 
-                    for (int i = 0; i < structure1.PathCount; i++)
+                    for (int i = 0; i < nameTree.PathCount; i++)
                     {
-                        GH_Path path = structure1.get_Path(i);
-                        List<IGH_Goo> goos1 = structure1.get_DataList(path);
+                        GH_Path path = nameTree.get_Path(i);
+                        List<IGH_Goo> names = nameTree.get_DataList(path);
                         List<AF_CD_PropertyType> list = new List<AF_CD_PropertyType>();
-                        List<IGH_Goo> goos2 = new List<IGH_Goo>();
+                        List<IGH_Goo> baseTypes = new List<IGH_Goo>();
 
-                        if (!structure2.PathExists(path))
+                        if (!baseTypeTree.PathExists(path))
                         {
-                            if (structure2.DataCount == 1)
+                            if (baseTypeTree.DataCount == 1)
                             {
-                                for (int k = 0; k < goos1.Count; k++)
+                                for (int k = 0; k < names.Count; k++)
                                 {
-                                    goos2.Add(structure2.get_FirstItem(true));
+                                    baseTypes.Add(baseTypeTree.get_FirstItem(true));
                                 }
                             }
                             else
@@ -227,16 +227,16 @@ namespace AntFarmGH.Components
                         }
                         else
                         {
-                            goos2 = structure2.get_DataList(path);
-                            if (goos2.Count != goos1.Count)
+                            baseTypes = baseTypeTree.get_DataList(path);
+                            if (baseTypes.Count != names.Count)
                             {
-                                if (goos2.Count == 1)
+                                if (baseTypes.Count == 1)
                                 {
-                                    IGH_Goo branchBaseType = goos2[0];
-                                    goos2 = new List<IGH_Goo>();
-                                    for (int k = 0; k < goos1.Count; k++)
+                                    IGH_Goo branchBaseType = baseTypes[0];
+                                    baseTypes = new List<IGH_Goo>();
+                                    for (int k = 0; k < names.Count; k++)
                                     {
-                                        goos2.Add(branchBaseType);
+                                        baseTypes.Add(branchBaseType);
                                     }
                                 }
                                 else
@@ -246,24 +246,24 @@ namespace AntFarmGH.Components
                             }
                         }
 
-                        for (int j = 0; j < goos1.Count; j++)
+                        for (int j = 0; j < names.Count; j++)
                         {
                             AF_CD_PropertyType propertyType;
                             AF_CD_PropertyBaseType baseType;
-                            switch (goos1[j])
+                            switch (names[j])
                             {
-                                case GH_String gH_String1:
+                                case GH_String nameString:
 
-                                    if (AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), true).Contains(gH_String1.Value))
+                                    if (AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), true).Contains(nameString.Value))
                                     {
-                                        switch (goos2[j])
+                                        switch (baseTypes[j])
                                         {
-                                            case GH_String gH_String2:
+                                            case GH_String baseTypeString:
 
-                                                if (Enum.TryParse(gH_String2.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
+                                                if (Enum.TryParse(baseTypeString.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
                                                 {
                                                     baseType = new AF_CD_PropertyBaseType(propertyBaseType);
-                                                    propertyType = AF_GH_Context.PropertyTypeCopy(gH_String1.Value, this);
+                                                    propertyType = AF_GH_Context.PropertyTypeCopy(nameString.Value, this);
                                                 }
                                                 else
                                                 {
@@ -272,10 +272,10 @@ namespace AntFarmGH.Components
 
                                                 break;
 
-                                            case AF_CD_PropertyBaseType aF_CD_PropertyBaseType:
+                                            case AF_CD_PropertyBaseType inputBaseType:
 
-                                                baseType = aF_CD_PropertyBaseType;
-                                                propertyType = AF_GH_Context.PropertyTypeCopy(gH_String1.Value, this);
+                                                baseType = inputBaseType;
+                                                propertyType = AF_GH_Context.PropertyTypeCopy(nameString.Value, this);
 
                                                 break;
 
@@ -286,14 +286,14 @@ namespace AntFarmGH.Components
                                     }
                                     else
                                     {
-                                        switch (goos2[j])
+                                        switch (baseTypes[j])
                                         {
-                                            case GH_String gH_String2:
+                                            case GH_String baseTypeString:
 
-                                                if (Enum.TryParse(gH_String2.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
+                                                if (Enum.TryParse(baseTypeString.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
                                                 {
                                                     baseType = new AF_CD_PropertyBaseType(propertyBaseType);
-                                                    propertyType = AF_GH_Context.PropertyTypeCreate(gH_String1.Value, new AF_CD_PropertyBaseType(propertyBaseType), this);
+                                                    propertyType = AF_GH_Context.PropertyTypeCreate(nameString.Value, new AF_CD_PropertyBaseType(propertyBaseType), this);
                                                 }
                                                 else
                                                 {
@@ -302,10 +302,10 @@ namespace AntFarmGH.Components
 
                                                 break;
 
-                                            case AF_CD_PropertyBaseType aF_CD_PropertyBaseType:
+                                            case AF_CD_PropertyBaseType inputBaseType:
 
-                                                baseType = aF_CD_PropertyBaseType;
-                                                propertyType = AF_GH_Context.PropertyTypeCreate(gH_String1.Value, baseType, this);
+                                                baseType = inputBaseType;
+                                                propertyType = AF_GH_Context.PropertyTypeCreate(nameString.Value, baseType, this);
 
                                                 break;
 
@@ -317,16 +317,16 @@ namespace AntFarmGH.Components
 
                                     break;
 
-                                case AF_CD_PropertyType aF_CD_PropertyType1:
+                                case AF_CD_PropertyType inputType:
 
-                                    switch (goos2[j])
+                                    switch (baseTypes[j])
                                     {
-                                        case GH_String gH_String2:
+                                        case GH_String baseTypeString:
 
-                                            if (Enum.TryParse(gH_String2.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
+                                            if (Enum.TryParse(baseTypeString.Value, true, out AntFarm.API.Types.APIPropertyBaseType propertyBaseType))
                                             {
                                                 baseType = new AF_CD_PropertyBaseType(propertyBaseType);
-                                                propertyType = AF_GH_Context.PropertyTypeCopy(aF_CD_PropertyType1.APIPropertyType.Name, this);
+                                                propertyType = AF_GH_Context.PropertyTypeCopy(inputType.APIPropertyType.Name, this);
                                             }
                                             else
                                             {
@@ -335,10 +335,10 @@ namespace AntFarmGH.Components
 
                                             break;
 
-                                        case AF_CD_PropertyBaseType aF_CD_PropertyBaseType:
+                                        case AF_CD_PropertyBaseType inputBaseType:
 
-                                            baseType = aF_CD_PropertyBaseType;
-                                            propertyType = AF_GH_Context.PropertyTypeCopy(aF_CD_PropertyType1.APIPropertyType.Name, this);
+                                            baseType = inputBaseType;
+                                            propertyType = AF_GH_Context.PropertyTypeCopy(inputType.APIPropertyType.Name, this);
 
                                             break;
 
@@ -367,14 +367,14 @@ namespace AntFarmGH.Components
                 // Set Stucture
                 DA.SetDataTree(0, CurrentUsedPropertyTypes);
             }
-            catch (AF_CD_Exception excep)
+            catch (AF_CD_Exception ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
 #pragma warning disable CA1031 // Do not catch general exception types
-            catch (Exception excep)
+            catch (Exception ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
 #pragma warning restore CA1031 // Do not catch general exception types
         }
@@ -420,9 +420,9 @@ namespace AntFarmGH.Components
                     }
                 }
             }
-            catch (Exception excep)
+            catch (Exception ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
         }
 
@@ -482,18 +482,18 @@ namespace AntFarmGH.Components
                     }
                 }
             }
-            catch (AntFarm.API.APIException excep)
+            catch (AntFarm.API.APIException ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
-            catch (AF_CD_Exception excep)
+            catch (AF_CD_Exception ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
 #pragma warning disable CA1031 // Do not catch general exception types
-            catch (Exception excep)
+            catch (Exception ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
 #pragma warning restore CA1031 // Do not catch general exception types
         }
@@ -596,9 +596,9 @@ namespace AntFarmGH.Components
                     AF_GH_Context.PropertyTypeCommit(this);
                 }
             }
-            catch (AF_CD_Exception excep)
+            catch (AF_CD_Exception ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
         }
 

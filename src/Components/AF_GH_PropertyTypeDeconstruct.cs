@@ -90,37 +90,37 @@ namespace AntFarmGH.Components
         /// <param name="DA">Data Access Object</param>
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            GH_Structure<AF_CD_PropertyType> structure1 = new GH_Structure<AF_CD_PropertyType>();
-            if (!DA.GetDataTree(0, out structure1)) { return; }
+            GH_Structure<AF_CD_PropertyType> propertyTypeTree = new GH_Structure<AF_CD_PropertyType>();
+            if (!DA.GetDataTree(0, out propertyTypeTree)) { return; }
 
-            GH_Structure<GH_String> structure2 = new GH_Structure<GH_String>();
-            GH_Structure<AF_CD_PropertyBaseType> structure3 = new GH_Structure<AF_CD_PropertyBaseType>();
+            GH_Structure<GH_String> nameTree = new GH_Structure<GH_String>();
+            GH_Structure<AF_CD_PropertyBaseType> baseTypeTree = new GH_Structure<AF_CD_PropertyBaseType>();
 
             CleanPropertyTypes();
 
-            for (int i = 0; i < structure1.PathCount; i++)
+            for (int i = 0; i < propertyTypeTree.PathCount; i++)
             {
-                GH_Path path = structure1.get_Path(i);
-                List<AF_CD_PropertyType> goos1 = structure1.get_DataList(path);
+                GH_Path path = propertyTypeTree.get_Path(i);
+                List<AF_CD_PropertyType> branchTypes = propertyTypeTree.get_DataList(path);
 
-                List<GH_String> ghString = new List<GH_String>();
-                List<AF_CD_PropertyBaseType> ghBaseType = new List<AF_CD_PropertyBaseType>();
+                List<GH_String> branchNames = new List<GH_String>();
+                List<AF_CD_PropertyBaseType> branchBaseTypes = new List<AF_CD_PropertyBaseType>();
 
-                foreach (AF_CD_PropertyType gH_PropertyType in goos1)
+                foreach (AF_CD_PropertyType propertyType in branchTypes)
                 {
-                    if (gH_PropertyType == null) continue;
-                    ghString.Add(new GH_String(gH_PropertyType.APIPropertyType.Name));
-                    ghBaseType.Add(gH_PropertyType.PropertyBaseType);
+                    if (propertyType == null) continue;
+                    branchNames.Add(new GH_String(propertyType.APIPropertyType.Name));
+                    branchBaseTypes.Add(propertyType.PropertyBaseType);
                 }
 
-                CurrentUsedPropertyTypes.AppendRange(goos1, path);
-                structure2.AppendRange(ghString, path);
-                structure3.AppendRange(ghBaseType, path);
+                CurrentUsedPropertyTypes.AppendRange(branchTypes, path);
+                nameTree.AppendRange(branchNames, path);
+                baseTypeTree.AppendRange(branchBaseTypes, path);
             }
 
             DA.SetDataTree(0, CurrentUsedPropertyTypes);
-            DA.SetDataTree(1, structure2);
-            DA.SetDataTree(2, structure3);
+            DA.SetDataTree(1, nameTree);
+            DA.SetDataTree(2, baseTypeTree);
         }
 
         /// <summary>

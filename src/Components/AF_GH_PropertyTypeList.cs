@@ -88,9 +88,9 @@ namespace AntFarmGH.Components
         {
             try
             {
-                List<string> propTypes = AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), false);
+                List<string> propertyTypeNames = AntFarmAPI.PropertyTypeGetNames(Constants.GetKey(), false);
 
-                if (propTypes.Count == 0)
+                if (propertyTypeNames.Count == 0)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No Property Types in AntFarm!");
                     return;
@@ -98,20 +98,20 @@ namespace AntFarmGH.Components
 
                 CurrentUsedPropertyTypes = new GH_Structure<AF_CD_PropertyType>();
 
-                foreach (string propType in propTypes)
+                foreach (string propertyTypeName in propertyTypeNames)
                 {
-                    CurrentUsedPropertyTypes.Append(AF_GH_Context.PropertyTypeGet(propType, this));
+                    CurrentUsedPropertyTypes.Append(AF_GH_Context.PropertyTypeGet(propertyTypeName, this));
                 }
 
                 DA.SetDataTree(0, CurrentUsedPropertyTypes);
             }
-            catch (AntFarm.API.APIException excep)
+            catch (AntFarm.API.APIException ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
-            catch (AF_CD_Exception excep)
+            catch (AF_CD_Exception ex)
             {
-                DisplayRunTimeMessage(excep);
+                DisplayRunTimeMessage(ex);
             }
         }
 

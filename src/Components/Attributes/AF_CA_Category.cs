@@ -41,17 +41,17 @@ namespace AntFarmGH.Components.Attributes
 
                         if (Base.CurrentUsedCategories is not null && Base.CurrentUsedCategories.DataCount > 0) // Update the UI to reflect selection
                         {
-                            foreach (Datatypes.AF_CD_Category Category in Base.CurrentUsedCategories)
+                            foreach (Datatypes.AF_CD_Category category in Base.CurrentUsedCategories)
                             {
-                                Category.SelectionUpdateUI();
+                                category.SelectionUpdateUI();
                             }
 
                             //Try Update the Menu Select Tab Item
                             if (Base.CurrentUsedCategories.DataCount == 1)
                             {
                                 // With one item in total, path 0 index 0 is that item.
-                                var Path = Base.CurrentUsedCategories.get_Path(0);
-                                AntFarmAPI.CategoryTrySelect(Constants.GetKey(), Base.CurrentUsedCategories.get_DataItem(Path, 0).Name);
+                                var path = Base.CurrentUsedCategories.get_Path(0);
+                                AntFarmAPI.CategoryTrySelect(Constants.GetKey(), Base.CurrentUsedCategories.get_DataItem(path, 0).Name);
                             }
                         }
                     }
@@ -99,9 +99,9 @@ namespace AntFarmGH.Components.Attributes
                         if (Base.CurrentUsedDataSets is not null && Base.CurrentUsedDataSets.Count > 0) // Update the UI to reflect selection
                         {
 
-                            foreach (Datatypes.AF_CD_DataSet DataSet in Base.CurrentUsedDataSets)
+                            foreach (Datatypes.AF_CD_DataSet dataSet in Base.CurrentUsedDataSets)
                             {
-                                DataSet.SelectionUpdateUI();
+                                dataSet.SelectionUpdateUI();
                             }
 
                             //Try Update the Menu Select Tab Item
@@ -148,9 +148,9 @@ namespace AntFarmGH.Components.Attributes
 
             // Only a PropertyTypeConstruct in menu-select mode shows its base type; every other
             // case clears the message so no earlier text stays.
-            if (Base is AF_GH_PropertyTypeConstruct Construct && Construct.IsMenuSelect == true)
+            if (Base is AF_GH_PropertyTypeConstruct construct && construct.IsMenuSelect == true)
             {
-                Base.Message = Construct.PropertyBaseType.BaseType.ToString();
+                Base.Message = construct.PropertyBaseType.BaseType.ToString();
             }
             else
             {
@@ -183,11 +183,11 @@ namespace AntFarmGH.Components.Attributes
                            
                             for (int i = 0; i < Base.CurrentUsedPropertyTypes.PathCount; i++)
                             {
-                                var Path = Base.CurrentUsedPropertyTypes.get_Path(i);
-                                var Goos = Base.CurrentUsedPropertyTypes.get_DataList(Path);
-                                foreach (Datatypes.AF_CD_PropertyType Property in Goos)
+                                var path = Base.CurrentUsedPropertyTypes.get_Path(i);
+                                var propertyTypes = Base.CurrentUsedPropertyTypes.get_DataList(path);
+                                foreach (Datatypes.AF_CD_PropertyType propertyType in propertyTypes)
                                 {
-                                    Property.SelectionUpdateUI();
+                                    propertyType.SelectionUpdateUI();
                                 }
                             }
                         }
