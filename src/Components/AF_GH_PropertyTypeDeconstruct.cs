@@ -113,12 +113,12 @@ namespace AntFarmGH.Components
                     branchBaseTypes.Add(propertyType.PropertyBaseType);
                 }
 
-                CurrentUsedPropertyTypes.AppendRange(branchTypes, path);
+                CurrentUsedPropertyTypes.AppendRange(branchTypes.Where(p => p != null), path);
                 nameTree.AppendRange(branchNames, path);
                 baseTypeTree.AppendRange(branchBaseTypes, path);
             }
 
-            DA.SetDataTree(0, CurrentUsedPropertyTypes);
+            DA.SetDataTree(0, propertyTypeTree);
             DA.SetDataTree(1, nameTree);
             DA.SetDataTree(2, baseTypeTree);
         }

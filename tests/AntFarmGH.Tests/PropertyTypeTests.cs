@@ -7,6 +7,7 @@ using AntFarmGH.Components.Datatypes;
 using GH_IO.Serialization;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.DocObjects;
 using Xunit;
@@ -89,6 +90,17 @@ namespace AntFarmGH.Tests
             Assert.Equal(new object[] { c }, get.Tree(1).get_Branch(new GH_Path(1)).Cast<object>().Select(s => s.ToString()));
             Assert.All(get.Out<AF_CD_PropertyBaseType>(2), t => Assert.Equal(APIPropertyBaseType.DateTime, t.BaseType));
             Assert.Equal(3, get.Tree(2).DataCount);
+
+            // Text that is no property type comes in as a null item: the good ones are passed on and
+            // recorded, and the next expiry releases them without reaching the null.
+            var mixed = doc.Add(new AF_GH_PropertyTypeDeconstruct());
+            doc.Feed(mixed, 0, "oops");
+            Harness.Wire(type, 0, mixed, 0);
+            doc.NewSolution(true);
+            Assert.Equal(new object[] { a, b, c }, mixed.Out<GH_String>(1).Select(s => s.Value));
+            Assert.Equal(new[] { true, false, false, false }, mixed.Tree(0).AllData(false).Cast<object>().Select(t => t == null).ToArray());
+            Assert.Equal(3, mixed.CurrentUsedPropertyTypes.DataCount);
+            mixed.ExpireSolution(true);
         }
 
         [Fact]
