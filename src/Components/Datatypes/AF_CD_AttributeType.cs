@@ -36,7 +36,7 @@ namespace AntFarmGH.Components.Datatypes
         }
 
         /// <summary>
-        /// Non-geometric types always carry GeometricAttributeType None, so ToString prints no
+        /// Non-geometric types always carry GeometricAttributeType Undefined, so ToString prints no
         /// GeoType for them.
         /// </summary>
         public AF_CD_AttributeType(APIAttributeType type)
